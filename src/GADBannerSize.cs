@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Starts at 1, so a default-initialized value matches no member.
+/// </summary>
+public enum GADBannerSize {
+	BANNER = 1,
+	SMART_BANNER = 2,
+	FULL_BANNER = 3,
+	LEADERBOARD = 4,
+	MEDIUM_RECTANGLE = 5
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Notice table view that adds nothing to dTableView.
+/// </summary>
+public class PRNoticeTblView  : dTableView
+{
+
+}
