@@ -37,6 +37,27 @@ public class MS
 		SONG, CASH, GOLD
 	}
 
+	//ノートの種類:TIPはタップ、HOLDはロングノート
+	public enum Type
+	{
+		NONE, TIP, HOLD
+	}
+
+	//レーン位置
+	public enum Position
+	{
+		NONE, Left, Middle, Right
+	}
+
+	//ノートのアニメーション(AnimatorのNoteStatus)
+	public enum NoteAnim
+	{
+		NONE, START_01
+	}
+
+	//韓国標準時のUTCとの差(秒)
+	public const long KST = 9 * 60 * 60;
+
 	public static readonly string PREF_NEWSTAGE = "pref_newstage_";
 
 	public static readonly string AssetPath = "gameinfo.json";
@@ -53,7 +74,7 @@ public class MS
 	}
 
 	protected string _code      = "MSCODE";
-    protected string _server_url = "http://test.api.example/";
+    protected string _server_url = System.Environment.GetEnvironmentVariable("MS_SERVER_URL") ?? "http://test.api.example/";
 	protected string _version	= "1.0.0";
 
 	public static string Code

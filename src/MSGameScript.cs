@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PR;
-using PRDeck;
+using static PR;
+using static PRDeck;
 using UnityEngine.UI;
 using VacuumShaders.CurvedWorld;
 
@@ -1139,7 +1139,7 @@ public class MSGameScript : MonoBehaviour
 
             switch (card[0].Skill.Type)
             {
-                case Skill.Group.MULTIVARIATE:
+                case Skill.Group.BOOST_COUNT:
                 case Skill.Group.BOOST_TIME:
                     {
                         string boostVal = card[0].Skill.EffectMultiply.ToString(".0");
@@ -1153,7 +1153,7 @@ public class MSGameScript : MonoBehaviour
 
             switch (frCard.Skill.Type)
             {
-                case Skill.Group.MULTIVARIATE:
+                case Skill.Group.BOOST_COUNT:
                 case Skill.Group.BOOST_TIME:
                     {
                         string boostVal = frCard.Skill.EffectMultiply.ToString(".0");
@@ -1556,7 +1556,7 @@ public class MSGameScript : MonoBehaviour
         if (PRCardSkillManager.Instance.SkillQueue.Count > 0)
         {
             Skill SkillQueue = PRCardSkillManager.Instance.SkillQueue.Peek();
-            if (SkillQueue.CurrentActivity == Skill.Activity.ON)
+            if (SkillQueue.CurrentActivity == Skill.Activity.ACTIVE)
             {
                 // Requiring CUTSCENE_PRE means the activation code runs once per skill. MyCutScene
                 // and FrCutScene move the status on to ING right after.
@@ -2833,14 +2833,14 @@ public class MSGameScript : MonoBehaviour
                     break;
                 }
 
-                if (status == MSNote.eNoteStatus.READY)
+                if (status == MSNote.eNoteStatus.NORMAL)
                 {
                     #region
                     // For a later step of a long note, an untouched head means the hold never
                     // began, so the later steps cannot be taken on their own.
                     if (j > 1)
                     {
-                        if (ms[0].CurrentStatus == MSNote.eNoteStatus.READY)
+                        if (ms[0].CurrentStatus == MSNote.eNoteStatus.NORMAL)
                         {
                             break;
                         }
@@ -3496,7 +3496,7 @@ public class MSGameScript : MonoBehaviour
                         List<MSNote> ms = Notes[i];
                         foreach (MSNote m in ms)
                         {
-                            if (m.CurrentStatus != MSNote.eNoteStatus.FAIL && m.CurrentStatus != MSNote.eNoteStatus.READY)
+                            if (m.CurrentStatus != MSNote.eNoteStatus.FAIL && m.CurrentStatus != MSNote.eNoteStatus.NORMAL)
                             {
                                 isNote = true;
                                 break;
@@ -3550,7 +3550,7 @@ public class MSGameScript : MonoBehaviour
                         List<MSNote> ms = Notes[i];
                         foreach (MSNote m in ms)
                         {
-                            if (m.CurrentStatus != MSNote.eNoteStatus.FAIL && m.CurrentStatus != MSNote.eNoteStatus.READY)
+                            if (m.CurrentStatus != MSNote.eNoteStatus.FAIL && m.CurrentStatus != MSNote.eNoteStatus.NORMAL)
                             {
                                 isNote = true;
                                 break;
@@ -3589,7 +3589,7 @@ public class MSGameScript : MonoBehaviour
                         List<MSNote> ms = Notes[i];
                         foreach (MSNote m in ms)
                         {
-                            if (m.CurrentStatus != MSNote.eNoteStatus.FAIL && m.CurrentStatus != MSNote.eNoteStatus.READY)
+                            if (m.CurrentStatus != MSNote.eNoteStatus.FAIL && m.CurrentStatus != MSNote.eNoteStatus.NORMAL)
                             {
                                 isNote = true;
                                 break;

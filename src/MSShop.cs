@@ -95,10 +95,10 @@ public class MSShop : MSDelegate
         if (json.TryGetValue("gemshop", out gemshop))
         {
             Hashtable gemshopGroup;
-            if (!_products.TryGetValue((int)MS.ProductGroup.GEM, out gemshopGroup))
+            if (!_products.TryGetValue((int)MS.ProductGroup.CASH, out gemshopGroup))
             {
                 gemshopGroup = new Hashtable();
-                _products[(int)MS.ProductGroup.GEM] = gemshopGroup;
+                _products[(int)MS.ProductGroup.CASH] = gemshopGroup;
             }
 
             foreach (var tGemshop in gemshop.Value<JObject>())
@@ -131,10 +131,10 @@ public class MSShop : MSDelegate
         if (json.TryGetValue("coinshop", out coinshop))
         {
             Hashtable coinshopGroup;
-            if (!_products.TryGetValue((int)MS.ProductGroup.COIN, out coinshopGroup))
+            if (!_products.TryGetValue((int)MS.ProductGroup.GOLD, out coinshopGroup))
             {
                 coinshopGroup = new Hashtable();
-                _products[(int)MS.ProductGroup.COIN] = coinshopGroup;
+                _products[(int)MS.ProductGroup.GOLD] = coinshopGroup;
             }
 
             foreach (var tCoinshop in coinshop.Value<JObject>())

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using PR;
+using static PR;
 
 public class PRCardAutoUnitView : dLayout, IPointerDownHandler
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
@@ -231,6 +230,7 @@ public class PRCardGachaView : dLayout, IPointerDownHandler, IPointerUpHandler, 
 	{
 		// _curCount is the index of the next entry in _arrGachaImg to show. Once it passes the
 		// last index every entry has been revealed, so the summary dialog opens instead.
+		PRCard curPrCard = null;
 		if (_arrGachaImg.Count -1 < _curCount)
 		{
 			PRUISound.Instance.playMainMusic();
@@ -256,7 +256,6 @@ public class PRCardGachaView : dLayout, IPointerDownHandler, IPointerUpHandler, 
 		else
 		{
 			int count = 0;
-			PRCard curPrCard = null;
 			foreach (Pair<object, GameObject> data in _arrGachaImg)
 			{
 				// Only the entry at _curCount stays active, so exactly one image sits under

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Search screen for one friend by tag; shows the result card and sends an invite, then reports

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Friend list screen: holds request, friend and invite lists, sorts each by rank or last play

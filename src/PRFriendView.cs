@@ -60,7 +60,7 @@ public class PRFriendCell : dTableViewCell, dPopupDialogDelegate
 			viewRequest.SetActive(false);
 			btnWaiting.SetActive(false);
 		}
-		else if(friend.FType == PRFriend.FTYPE.WAIT)
+		else if(friend.FType == PRFriend.FTYPE.INVITE)
 		{
 			btnDelete.SetActive(false);
 			viewRequest.SetActive(false);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using VacuumShaders.CurvedWorld;
 
 /// <summary>
 /// Fades the Image alpha from 0 to 1 and back, then waits a random number of frames before doing it

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PR;
+using static PR;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
 
@@ -97,7 +97,7 @@ public class PRItemPopup : dLayout, dPopupDialogDelegate {
 			// horizontal layout.
 			tblItemRect.sizeDelta = new Vector2(tblItemRect.rect.width, 390f);
 
-			txtDesc.text = string.Format("{0}", PR.PR.GetItemName(selectItem));
+			txtDesc.text = string.Format("{0}", PR.GetItemName(selectItem));
 		}
 		else
 		{

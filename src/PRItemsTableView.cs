@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using PR;
+using static PR;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,11 +24,11 @@ public class PRItemsCell : dTableViewCell{
 		Text txtName = transform.FindChild ("txtName").GetComponent<Text>();
 		dNumber numCount = transform.FindChild ("numCount").GetComponent<dNumber> ();;
 
-		txtName.text = PR.PR.GetItem(item);
+		txtName.text = PR.GetItem(item);
 		numCount.initNumber (_count);
 		// The sprite name is built from the item key. For example, the key "x" looks up the sprite
 		// "item_x" in the "Items/Items" texture.
-		imgItem.sprite = dUtils.GetSpriteFindInTexture("Items/Items", string.Format ("item_{0}", PR.PR.GetItem (item)));
+		imgItem.sprite = dUtils.GetSpriteFindInTexture("Items/Items", string.Format ("item_{0}", PR.GetItem (item)));
 	}
 
 	public override void onClick()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Ranks every character by affection score from the server, highest first.

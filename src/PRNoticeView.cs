@@ -81,7 +81,7 @@ public class PRNoticeCell : dTableViewCell, dPopupDialogDelegate
                             PRUI.Instance.AddView(PRUI.UI_TYPE.MENU_MAIN);
                             PRUI.Instance.AddViewWithAni(PRUI.UI_TYPE.MENU_COLLECT_1, false);
 						}
-						else if(obj.Target == PRMessage.Target.CARD)
+						else if(obj.Target == PRMessage.Target.EVOLVE)
 						{
                             PRUI.Instance.AddView(PRUI.UI_TYPE.CARD_MAIN);
                             PRUI.Instance.AddViewWithAni(PRUI.UI_TYPE.CARD_LIST, false, addView =>
@@ -124,7 +124,7 @@ public class PRNoticeCell : dTableViewCell, dPopupDialogDelegate
                             PRUI.Instance.AddView(PRUI.UI_TYPE.MENU_MAIN);
                             PRUI.Instance.AddViewWithAni(PRUI.UI_TYPE.MENU_COLLECT_1, false);
                         }
-                        else if(obj.Target == PRMessage.Target.CARD)
+                        else if(obj.Target == PRMessage.Target.EVOLVE)
                         {
                             PRUI.Instance.AddView(PRUI.UI_TYPE.CARD_MAIN);
                             PRUI.Instance.AddViewWithAni(PRUI.UI_TYPE.CARD_LIST, false, addView =>

@@ -1,4 +1,4 @@
-using PR;
+using static PR;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,22 +3,6 @@ using UnityEngine.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using PR;
-using PR.Domain.Entity.Card;
-using PR.Domain.Entity.Deck;
-using PR.Domain.Entity.Friend;
-using PR.Domain.Entity.Gacha;
-using PR.Domain.Entity.GachaCost;
-using PR.Domain.Entity.Items;
-using PR.Domain.Entity.Live;
-using PR.Domain.Entity.Mail;
-using PR.Domain.Entity.News;
-using PR.Domain.Entity.Pet;
-using PR.Domain.Entity.Products;
-using PR.Domain.Entity.Released;
-using PR.Domain.Entity.Social;
-using PR.Domain.Entity.User;
-using PR.Domain.Values;
 
 /// <summary>
 /// Parent canvas for popups. _viewBg is the dim backdrop that aniRemovePopup2 restores and hides

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 
-using MS;
+using static MS;
 
 /// <summary>
 /// Two-stage result screen. Step 1 slides in the score view and counts it up. Step 2 shows the deck

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
-using iBoxDB.LocalServer;
 
 /// <summary>
 /// Row cell for one song in the playlist; SetCell fills cover, stamina, name, brand stones and the
@@ -59,7 +58,7 @@ public class PRShowCell : dTableViewCell
             // 잠금해제 메세지
             string strMessage = string.Empty;
 
-            if (song.Group == MS.CatalogGroup.RANK)
+            if (song.Group == MS.CatalogGroup.NORMAL)
             {
                 JToken jtoken;
 

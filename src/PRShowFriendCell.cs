@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
-using iBoxDB.LocalServer;
 
 /// <summary>
 /// Friend row in the friend picker; clicking it picks that friend as helper and moves on to the

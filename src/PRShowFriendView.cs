@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
-using iBoxDB.LocalServer;
 
 /// <summary>
 /// Friend 랭킹

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
-using iBoxDB.LocalServer;
 
 /// <summary>
 /// PlayList - show

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
-using iBoxDB.LocalServer;
 
 /// <summary>
 /// Show Rank View

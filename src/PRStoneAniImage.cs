@@ -1,8 +1,6 @@
 using UnityEngine;
-using dadata;
 using UnityEngine.UI;
 
-using VacuumShaders.CurvedWorld;
 
 /// <summary>
 /// Plays a stone reveal on a card: the stone fades in, the background effect flashes, then both

@@ -1,5 +1,5 @@
 using System;
-using PR;
+using static PR;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -131,9 +131,9 @@ public class PRStoneCell : dTableViewCell{
 		imgStoneTxt.sprite = dUtils.GetSpriteFindInTexture ("Common/Common", "ps_txt_" + type );
 		imgStoneTxt.SetNativeSize ();
 
-		spr1.sprite = PR.PR.GetStoneSprite(_stone[0]);
-		spr2.sprite = PR.PR.GetStoneSprite(_stone[1]);
-		spr3.sprite = PR.PR.GetStoneSprite(_stone[2]);
+		spr1.sprite = PR.GetStoneSprite(_stone[0]);
+		spr2.sprite = PR.GetStoneSprite(_stone[1]);
+		spr3.sprite = PR.GetStoneSprite(_stone[2]);
 
 	}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PR;
+using static PR;
 
 /// <summary>
 /// Popup that shows one stone's sprite and description above a pulsing, spinning light.
@@ -18,9 +18,9 @@ public class PRStoneDescDialog : dPopupDialog {
 	public void InitView(Stone stone)
 	{
 		_stone = stone;
-		_txtDesc.text = PR.PR.GetStoneDesc (stone);
+		_txtDesc.text = PR.GetStoneDesc (stone);
 
-		_imgStone.GetComponent<Image>().sprite = PR.PR.GetStoneSprite(stone);
+		_imgStone.GetComponent<Image>().sprite = PR.GetStoneSprite(stone);
 		_imgStone.GetComponent<Image>().SetNativeSize ();
 
 		// Fades over 1 second and ping-pongs. Each full turn of 720 degrees takes 5 seconds, which

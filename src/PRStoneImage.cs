@@ -1,5 +1,4 @@
 using UnityEngine;
-using dadata;
 using UnityEngine.UI;
 
 /// <summary>

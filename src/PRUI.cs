@@ -65,7 +65,7 @@ public class PRUI : dAdapter {
                 }
 
                 GameObject objPopupCanvas = Resources.Load<GameObject>("Prefab/PRPopupCanvas");
-                objPopupCanvas = Instantiate(objPopupCanvas) as GameObject;
+                objPopupCanvas = Object.Instantiate(objPopupCanvas) as GameObject;
                 objPopupCanvas.transform.SetParent(global::dCanvas.main.transform, false);
                 objPopupCanvas.transform.SetSiblingIndex(nIndex);
                 _popup = objPopupCanvas.GetComponent<PRPopupCanvas>();
@@ -89,7 +89,7 @@ public class PRUI : dAdapter {
         {
             if (_canvas == null)
             {
-                _canvas = FindObjectOfType<PRCanvas>();
+                _canvas = Object.FindObjectOfType<PRCanvas>();
             }
             return _canvas;
         }
@@ -112,7 +112,7 @@ public class PRUI : dAdapter {
     {
         // The EventSystem is looked up again on every call, so a replaced EventSystem is still
         // found. Disabling it blocks all UI touch until it is enabled again.
-        _eventSystem = FindObjectOfType<EventSystem>();
+        _eventSystem = Object.FindObjectOfType<EventSystem>();
         _eventSystem.enabled = isTouch;
     }
 
@@ -231,7 +231,7 @@ public class PRUI : dAdapter {
 
             MainBack.imgBg2.gameObject.SetActive(true);
 
-            MainBack.aniImgBg2.FadeTo(0.5f, 0.8f, iTween.EaseType.easeNone, "", null, 0f);
+            MainBack.aniImgBg2.FadeTo(0.5f, 0.8f, iTween.EaseType.linear, "", null, 0f);
 
             string method = "aniAddView";
             if (allRemove)
@@ -345,7 +345,7 @@ public class PRUI : dAdapter {
 			GameObject objView = this._arrViewStack[this._arrViewStack.Count - 1];
 			// Destroy is deferred to the end of the frame, so the object can still be removed from
 			// the list by reference right after.
-			Destroy(objView);
+			Object.Destroy(objView);
 			this._arrViewStack.Remove(objView);
             
 			// This reads the new top entry, so at least one view must remain below the one just
@@ -572,7 +572,7 @@ public class PRUI : dAdapter {
 
             GameObject view = this._arrViewStack[this._arrViewStack.Count - 1];
 
-            MainBack.aniImgBg2.FadeTo(0.5f, 0.8f, iTween.EaseType.easeNone, "", null, 0f);
+            MainBack.aniImgBg2.FadeTo(0.5f, 0.8f, iTween.EaseType.linear, "", null, 0f);
 
             dAnimation animation = view.GetComponent<dAnimation>();
             // A dAnimation is added on demand, because views created without one would otherwise
@@ -602,7 +602,7 @@ public class PRUI : dAdapter {
             for (int i = _arrViewStack.Count - 1; i >= 0; i--)
             {
                 GameObject view = _arrViewStack[i];
-                Destroy(view);
+                Object.Destroy(view);
                 this._arrViewStack.Remove(view);
             }
         }
@@ -627,7 +627,7 @@ public class PRUI : dAdapter {
 
             GameObject view = this._arrViewStack[this._arrViewStack.Count - 1];
 
-            MainBack.aniImgBg2.FadeTo(0.5f, 0.8f, iTween.EaseType.easeNone, "", null, 0f);
+            MainBack.aniImgBg2.FadeTo(0.5f, 0.8f, iTween.EaseType.linear, "", null, 0f);
 
             dAnimation animation = view.GetComponent<dAnimation>();
 
@@ -650,7 +650,7 @@ public class PRUI : dAdapter {
             for (; removeCount > 1; removeCount--)
             {
                 GameObject removeView = _arrViewStack[_arrViewStack.Count - removeCount];
-                Destroy(removeView);
+                Object.Destroy(removeView);
                 this._arrViewStack.Remove(removeView);
             }
         }
@@ -665,7 +665,7 @@ public class PRUI : dAdapter {
         if (this._arrViewStack.Count > 1)
         {
             GameObject view = this._arrViewStack[this._arrViewStack.Count - 1];
-			Destroy(view);
+			Object.Destroy(view);
 			this._arrViewStack.Remove(view);
             
             view = this._arrViewStack[this._arrViewStack.Count - 1];
@@ -683,6 +683,11 @@ public class PRUI : dAdapter {
     }
 
 
+    public GameObject AddDialog(string childName)
+    {
+        return AddDialog(childName, null);
+    }
+
     public GameObject AddDialog(string childName, dPopupDialogDelegate delegateView)
     {
         return AddDialog(childName, delegateView, false);
@@ -697,7 +702,7 @@ public class PRUI : dAdapter {
         Popup.gameObject.SetActive(true);
 
         GameObject objView = dApplication.Instance.GetLayout(childName);
-        GameObject objChild = Instantiate(objView) as GameObject;
+        GameObject objChild = Object.Instantiate(objView) as GameObject;
         objChild.transform.SetParent(Popup.transform, false);
         objChild.name = childName;
         dPopupDialog dialog = objChild.GetComponent<dPopupDialog>();
@@ -764,7 +769,7 @@ public class PRUI : dAdapter {
                 }
             }
 
-            Destroy(dialog.First.gameObject);
+            Object.Destroy(dialog.First.gameObject);
         }
     }
 
@@ -777,7 +782,7 @@ public class PRUI : dAdapter {
         Popup.gameObject.SetActive(true);
 
         GameObject objView = dApplication.Instance.GetLayout(childName);
-        GameObject objChild = Instantiate(objView) as GameObject;
+        GameObject objChild = Object.Instantiate(objView) as GameObject;
         objChild.transform.SetParent(Popup.transform, false);
         objChild.name = childName;
         // The PRPopupComponent is added here rather than expected on the prefab. GetArrPopup,
@@ -842,7 +847,7 @@ public class PRUI : dAdapter {
             for (int i = listPopup.Count - 1; i >= 0; i--)
             {
                 PRPopupComponent popup = listPopup[i];
-                Destroy(popup.gameObject);
+                Object.Destroy(popup.gameObject);
             }
         }
 
@@ -872,7 +877,7 @@ public class PRUI : dAdapter {
         }
         else
         {
-            Destroy(popup);
+            Object.Destroy(popup);
 
             List<PRPopupComponent> listPopup = GetArrPopup();
             if (listPopup.Count <= 0)

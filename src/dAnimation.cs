@@ -83,6 +83,18 @@ public class dAnimation : MonoBehaviour
 	{
 		MoveTo(time, TargetPos, iTween.LoopType.none, easeType, callFuncName, targetObj, delay, sendParams);
 	}
+	public void MoveTo( float time, Vector3 TargetPos, iTween.LoopType loopType, iTween.EaseType easeType )
+	{
+		MoveTo(time, TargetPos, loopType, easeType, "", null, 0, null);
+	}
+	public void MoveTo( float time, Vector3 TargetPos, iTween.EaseType easeType, string callFuncName, GameObject targetObj )
+	{
+		MoveTo(time, TargetPos, iTween.LoopType.none, easeType, callFuncName, targetObj, 0, null);
+	}
+	public void MoveTo( float time, Vector3 TargetPos, iTween.LoopType loopType, iTween.EaseType easeType, string callFuncName, GameObject targetObj, float delay )
+	{
+		MoveTo(time, TargetPos, loopType, easeType, callFuncName, targetObj, delay, null);
+	}
 	// end animation
 
 	// begin animation
@@ -167,6 +179,22 @@ public class dAnimation : MonoBehaviour
 			image.color = new Color( image.color.r, image.color.g, image.color.b, newAlpha );
 		}
 	}
+	public void FadeTo( float time, float alpha, iTween.EaseType type )
+	{
+		FadeTo(time, alpha, iTween.LoopType.none, type, "", null, 0, null);
+	}
+	public void FadeTo( float time, float alpha, iTween.LoopType loopType, iTween.EaseType type )
+	{
+		FadeTo(time, alpha, loopType, type, "", null, 0, null);
+	}
+	public void FadeTo( float time, float alpha, iTween.EaseType type, string callFuncName, GameObject targetObj )
+	{
+		FadeTo(time, alpha, iTween.LoopType.none, type, callFuncName, targetObj, 0, null);
+	}
+	public void FadeTo( float time, float alpha, iTween.LoopType loopType, iTween.EaseType type, string callFuncName, GameObject targetObj )
+	{
+		FadeTo(time, alpha, loopType, type, callFuncName, targetObj, 0, null);
+	}
 	// end animation
 
 	// begin animation
@@ -215,6 +243,10 @@ public class dAnimation : MonoBehaviour
 			iTween.RotateTo(this.gameObject, ht);
 		}
 	}
+	public void RotateTo( float time, Vector3 rotation, iTween.LoopType loopType, iTween.EaseType easeType, string callFuncName, GameObject targetObj )
+	{
+		RotateTo(time, rotation, loopType, easeType, callFuncName, targetObj, 0, null);
+	}
 	// end animation
 	
 	// begin animation
@@ -259,6 +291,10 @@ public class dAnimation : MonoBehaviour
 			
 			iTween.ScaleTo(this.gameObject, ht);
 		}
+	}
+	public void ScaleTo( float time, Vector3 scale, iTween.LoopType loopType, iTween.EaseType easeType, string callFuncName, GameObject targetObj )
+	{
+		ScaleTo(time, scale, loopType, easeType, callFuncName, targetObj, 0, null);
 	}
 	// end animation
 	
@@ -322,6 +358,10 @@ public class dAnimation : MonoBehaviour
 		{
 			image.fillAmount = newValue;
 		}
+	}
+	public void ProgressTo( float time, float amount, iTween.EaseType easeType, string callFuncName, GameObject targetObj )
+	{
+		ProgressTo(time, amount, easeType, callFuncName, targetObj, 0, null);
 	}
 	// end animation
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 using UnityEngine.EventSystems;
-using UnityEngine.Internal;
 
 public class dButton : UnityEngine.UI.Button
 {

@@ -115,6 +115,11 @@ public class dNumber : MonoBehaviour
 
     //多載
     //靜態版本
+    public void initNumber(ulong numberInt, Sprite[] sprites)
+    {
+        initNumber(numberInt, sprites, _isComma);
+    }
+
     public void initNumber(ulong numberInt, Sprite[] sprites, bool isComma)
     {
         testEnd = true;
