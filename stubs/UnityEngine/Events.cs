@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.Serialization, plus the namespaces used only in using lines (engine not available here).
+// Stand-in for Unity's UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.Serialization (engine not available here).
 using System;
 using System.Collections.Generic;
 
@@ -57,7 +57,3 @@ namespace UnityEngine.Serialization
     }
 }
 
-namespace UnityEngine.SceneManagement { internal static class NamespaceMarker { } }
-namespace UnityEngine.Rendering { internal static class NamespaceMarker { } }
-namespace UnityEngine.Audio { internal static class NamespaceMarker { } }
-namespace UnityEngine.Internal { internal static class NamespaceMarker { } }

@@ -68,6 +68,7 @@ public class StartTests
 		Assert.True(File.Exists(Path.Combine(_game.DataPath, MS.AssetPath)));
 		Assert.Equal(((JObject)user["cards"]).Count, PRDeck.Instance.GetMyCards().Length);
 		Assert.StartsWith(_game.Server.Url, MS.ASSET_CDN);
+		Assert.NotNull(dAssetBundle.FindAsset<Texture2D>("Cards/", PRDeck.Instance.GetMyCards()[0].ImageURL));
 	}
 
 	[Fact]
