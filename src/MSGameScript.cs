@@ -3489,7 +3489,7 @@ public class MSGameScript : MonoBehaviour
                     curSoundStatus = MSSound.SoundStatus.PAUSE;
 
                     tutorialIndex = 3;
-                    // Passes when any step of note groups 0 to 2 left READY without failing.
+                    // Passes when any step of note groups 0 to 2 left NORMAL (untouched) without failing.
                     bool isNote = false;
                     for (int i = 0; i < 3; i++)
                     {

@@ -50,8 +50,8 @@ public class PRShowCell : dTableViewCell
             viewNew.SetActive(false);
         }
 
-        // IsLock fills objCond with the unlock condition; the RANK branch reads from it, so it
-        // must be non-null whenever a RANK song reports locked.
+        // IsLock fills objCond with the unlock condition; the NORMAL branch reads from it, so it
+        // must be non-null whenever a NORMAL song reports locked.
         JObject objCond = null;
         if (song.IsLock(ref objCond))
         {
@@ -110,7 +110,7 @@ public class PRShowCell : dTableViewCell
                 strMessage = "以前の難易度をクリアしてください。";
             }
 
-            // A locked song with no applicable hint is shown unlocked; for RANK this happens when
+            // A locked song with no applicable hint is shown unlocked; for NORMAL this happens when
             // both conditions are already met.
             if (strMessage.Length == 0)
             {

@@ -142,9 +142,7 @@ namespace GameServer
             }
             string text;
             using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
-            Dictionary<string, string> form = Form(text, ctx.Request.ContentType);
-            foreach (string key in ctx.Request.QueryString.AllKeys)
-                if (key != null && !form.ContainsKey(key)) form[key] = ctx.Request.QueryString[key];
+            Dictionary<string, string> form = Form(text);
             Send(ctx, 200, "application/json", Encoding.UTF8.GetBytes(Answer(endpoint, form)));
         }
 
@@ -157,23 +155,10 @@ namespace GameServer
             ctx.Response.Close();
         }
 
-        /// <summary>The form fields of a urlencoded or multipart body.</summary>
-        static Dictionary<string, string> Form(string body, string contentType)
+        /// <summary>The form fields of a urlencoded body.</summary>
+        static Dictionary<string, string> Form(string body)
         {
             Dictionary<string, string> form = new Dictionary<string, string>();
-            if (contentType != null && contentType.StartsWith("multipart/form-data"))
-            {
-                string boundary = "--" + contentType.Substring(contentType.IndexOf("boundary=") + 9).Trim('"');
-                foreach (string part in body.Split(boundary))
-                {
-                    int name = part.IndexOf("name=\""), split = part.IndexOf("\r\n\r\n");
-                    if (name < 0 || split < 0) continue;
-                    string key = part.Substring(name + 6, part.IndexOf('"', name + 6) - name - 6);
-                    string value = part.Substring(split + 4);
-                    form[key] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
-                }
-                return form;
-            }
             foreach (string pair in body.Split('&'))
             {
                 int eq = pair.IndexOf('=');
