@@ -143,9 +143,7 @@ namespace UnityEngine
         public Vector2 mainTextureOffset { get; set; }
         public int renderQueue { get; set; } = 2000;
         public void SetFloat(string property, float value) { props[property] = value; }
-        public float GetFloat(string property) { return props.TryGetValue(property, out object v) && v is float f ? f : 0f; }
         public void SetTexture(string property, Texture value) { props[property] = value; }
-        public Texture GetTexture(string property) { return props.TryGetValue(property, out object v) ? v as Texture : null; }
     }
 
     internal static class Scripts
