@@ -11,7 +11,27 @@ namespace GameServer
             _endpoints["getgameinfo"] = GetGameInfo;
             _endpoints["login"] = Login;
             _endpoints["loginemail"] = LoginEmail;
+            AddHomeEndpoints();
+            AddNoticeEndpoints();
+            AddShopEndpoints();
+            AddFriendEndpoints();
+            AddCardEndpoints();
+            AddRecruitEndpoints();
+            AddSongEndpoints();
+            AddPlayEndpoints();
+            AddTutorialEndpoints();
         }
+
+        // Each area's endpoints stand in a file of their own.
+        partial void AddHomeEndpoints();
+        partial void AddNoticeEndpoints();
+        partial void AddShopEndpoints();
+        partial void AddFriendEndpoints();
+        partial void AddCardEndpoints();
+        partial void AddRecruitEndpoints();
+        partial void AddSongEndpoints();
+        partial void AddPlayEndpoints();
+        partial void AddTutorialEndpoints();
 
         /// <summary>The tables of gamedata with the cdn urls; web links are made absolute on this server.</summary>
         void GetGameInfo(Call call)

@@ -99,6 +99,12 @@ namespace GameServer
 
         public void Dispose() { Stop(); }
 
+        /// <summary>Puts every user back as gamedata.json has them (a test's fresh start).</summary>
+        public void ResetUsers()
+        {
+            lock (_sync) { _users.Clear(); LoadUsers(); }
+        }
+
         /// <summary>The user's live state (the object the server changes), or null.</summary>
         public JObject User(string userid)
         {

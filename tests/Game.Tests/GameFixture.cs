@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,10 +43,59 @@ public class GameFixture : IDisposable
 			File.WriteAllText(Path.Combine(DataPath, "playerprefs.json"), new JObject { { "pref_userid", userid } }.ToString());
 		lock (Server.Received) Server.Received.Clear();
 		Server.StatusOverride = null;
+		Server.ResetUsers();
 		PlayerHost host = new PlayerHost();
 		host.Boot();
 		host.Execute("wait 1");
 		return host;
+	}
+
+	// Start as the user and tap the title's start: the home screen (PRMainView) for a returning user.
+	public PlayerHost Home(string userid)
+	{
+		PlayerHost host = Start(userid);
+		TapStart(host);
+		return host;
+	}
+
+	public static void TapStart(PlayerHost host)
+	{
+		Assert.Equal("", Tap(host, Object.FindObjectOfType<PRLogInLayout>(), "btnStartTouch"));
+		host.Execute("wait 3");
+	}
+
+	public static string PathOf(GameObject go)
+	{
+		return go.transform.parent == null ? "/" + go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+	}
+
+	// The player's `tap PATH METHOD [ARG]` on the component's object; "" when it went through.
+	public static string Tap(PlayerHost host, Component target, string method, object arg = null)
+	{
+		return host.Execute("tap \"" + PathOf(target.gameObject) + "\" " + method + (arg == null ? "" : " " + arg));
+	}
+
+	// The digits a dNumber shows, read off its digit images' sprites.
+	public static string Digits(dNumber number)
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (Transform digit in number.transform)
+		{
+			string sprite = digit.GetComponent<UnityEngine.UI.Image>().sprite.name;
+			sb.Append(sprite.Substring(sprite.LastIndexOf('_') + 1));
+		}
+		return sb.ToString();
+	}
+
+	// The endpoints the server received, in order, and the requests of one endpoint.
+	public string[] Endpoints()
+	{
+		lock (Server.Received) return Server.Received.Select(r => r.Endpoint).ToArray();
+	}
+
+	public JObject[] Requests(string endpoint)
+	{
+		lock (Server.Received) return Server.Received.Where(r => r.Endpoint == endpoint).Select(r => r.Data).ToArray();
 	}
 
 	public void Dispose()

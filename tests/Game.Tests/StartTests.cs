@@ -1,6 +1,4 @@
 using System.IO;
-using System.Linq;
-using System.Text;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -19,52 +17,24 @@ public class StartTests
 		_game = game;
 	}
 
-	static string PathOf(GameObject go)
-	{
-		return go.transform.parent == null ? "/" + go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
-	}
-
-	// The digits a dNumber shows, read off its digit images' sprites.
-	static string Digits(dNumber number)
-	{
-		StringBuilder sb = new StringBuilder();
-		foreach (Transform digit in number.transform)
-		{
-			string sprite = digit.GetComponent<UnityEngine.UI.Image>().sprite.name;
-			sb.Append(sprite.Substring(sprite.LastIndexOf('_') + 1));
-		}
-		return sb.ToString();
-	}
-
-	string[] Endpoints()
-	{
-		lock (_game.Server.Received) return _game.Server.Received.Select(r => r.Endpoint).ToArray();
-	}
-
-	static void TapStart(PlayerHost host)
-	{
-		Assert.Equal("", host.Execute("tap \"" + PathOf(Object.FindObjectOfType<PRLogInLayout>().gameObject) + "\" btnStartTouch"));
-		host.Execute("wait 3");
-	}
-
 	[Fact]
 	public void ReturningUserReachesHomeWithTheServersFigures()
 	{
 		PlayerHost host = _game.Start(Server.ReturningUserId);
-		TapStart(host);
+		GameFixture.TapStart(host);
 
 		Assert.Equal("PRUIScene", EngineHost.LoadedScene);
 		Assert.NotNull(PRUI.Instance.GetView("PRMainView"));
 		JObject user = _game.Server.User(Server.ReturningUserId);
 		PRTopBarView bar = Object.FindObjectOfType<PRTopBarView>();
-		Assert.Equal(user["coin"].ToString(), Digits(bar.numCoin));
-		Assert.Equal(user["gem"].ToString(), Digits(bar.numCash));
-		Assert.Equal(user["level"].ToString(), Digits(bar.numLevel));
-		Assert.Equal(PRAccount.Instance.CurrentStamina.ToString(), Digits(bar.numStamina));
+		Assert.Equal(user["coin"].ToString(), GameFixture.Digits(bar.numCoin));
+		Assert.Equal(user["gem"].ToString(), GameFixture.Digits(bar.numCash));
+		Assert.Equal(user["level"].ToString(), GameFixture.Digits(bar.numLevel));
+		Assert.Equal(PRAccount.Instance.CurrentStamina.ToString(), GameFixture.Digits(bar.numStamina));
 		Assert.Equal(-1, PRAccount.Instance.TutorialStep);
 
 		// The init block made the client fetch getgameinfo and apply it to the PR* models.
-		Assert.Equal(new[] { "login", "getgameinfo" }, Endpoints());
+		Assert.Equal(new[] { "login", "getgameinfo" }, _game.Endpoints());
 		Assert.True(File.Exists(Path.Combine(_game.DataPath, MS.AssetPath)));
 		Assert.Equal(((JObject)user["cards"]).Count, PRDeck.Instance.GetMyCards().Length);
 		Assert.StartsWith(_game.Server.Url, MS.ASSET_CDN);
@@ -75,7 +45,7 @@ public class StartTests
 	public void NewDeviceGetsANewUserAndStartsTheTutorial()
 	{
 		PlayerHost host = _game.Start(null);
-		TapStart(host);
+		GameFixture.TapStart(host);
 
 		Assert.Equal("PRTutorialScene", EngineHost.LoadedScene);
 		lock (_game.Server.Received) Assert.Equal("", _game.Server.Received[0].Data["userid"].ToString());
@@ -91,24 +61,24 @@ public class StartTests
 	{
 		PlayerHost host = _game.Start(Server.ReturningUserId);
 		_game.Server.StatusOverride = (endpoint, request) => endpoint == "login" ? 3 : (int?)null;
-		TapStart(host);
+		GameFixture.TapStart(host);
 
 		PRDefaultDialog dialog = Object.FindObjectOfType<PRDefaultDialog>();
 		Assert.Equal("CONNECT_FAIL|3", dialog.Type);
 		Assert.Equal("PRSplashScene", EngineHost.LoadedScene);
-		Assert.Equal("", host.Execute("click \"" + PathOf(dialog.btnOk.gameObject) + "\""));
+		Assert.Equal("", host.Execute("click \"" + GameFixture.PathOf(dialog.btnOk.gameObject) + "\""));
 		host.Execute("wait 1");
 		Assert.Null(Object.FindObjectOfType<PRDefaultDialog>());
-		Assert.Equal(new[] { "login" }, Endpoints());
+		Assert.Equal(new[] { "login" }, _game.Endpoints());
 
 		int calls = 0;
 		_game.Server.StatusOverride = (endpoint, request) => endpoint == "login" && calls++ == 0 ? -1 : (int?)null;
-		TapStart(host);
+		GameFixture.TapStart(host);
 		dialog = Object.FindObjectOfType<PRDefaultDialog>();
 		Assert.Equal("CONNECT_FAIL|-1", dialog.Type);
-		host.Execute("click \"" + PathOf(dialog.btnOk.gameObject) + "\"");
+		host.Execute("click \"" + GameFixture.PathOf(dialog.btnOk.gameObject) + "\"");
 		host.Execute("wait 3");
 		Assert.Equal("PRUIScene", EngineHost.LoadedScene);
-		Assert.Equal(new[] { "login", "login", "login", "getgameinfo" }, Endpoints());
+		Assert.Equal(new[] { "login", "login", "login", "getgameinfo" }, _game.Endpoints());
 	}
 }
