@@ -81,6 +81,23 @@ namespace GameServer
             return prefix + seq;
         }
 
+        /// <summary>A new level-1 card of the user, kept in the collection too; its uid.</summary>
+        string AddCard(JObject user, string cardid)
+        {
+            string uid = NextId(user, "c");
+            user["cards"][uid] = new JObject { ["cardid"] = cardid, ["level"] = 1, ["exp"] = 0, ["intimacy"] = 0, ["pet"] = null };
+            if (!user["collection"].Any(id => (string)id == cardid)) ((JArray)user["collection"]).Add(cardid);
+            return uid;
+        }
+
+        /// <summary>A new level-1 pet of the user; its uid.</summary>
+        string AddPet(JObject user, string petid)
+        {
+            string uid = NextId(user, "p");
+            user["pets"][uid] = new JObject { ["petid"] = petid, ["level"] = 1, ["card"] = null };
+            return uid;
+        }
+
         void AddGift(JObject user, string desc, JToken reward, long now)
         {
             user["gifts"][NextId(user, "g")] = new JObject
