@@ -807,7 +807,7 @@ public class PRCardListLayout : dLayout, PRSortDelegate, dPopupDialogDelegate, d
 					
 					PRDeck.Instance.DisassembleCards( cardGifts, delegate(int status, JObject json, List<Pair<PR.Stone, int > > stone) {
 						if( status == 1 ){
-							GameObject stoneDialog = PRUI.Instance.AddDialog("PRCardDialog", this, true);
+							GameObject stoneDialog = PRUI.Instance.AddDialog("PRCardDialog", null, true);
 							stoneDialog.GetComponent<PRCardDialog>().setType<List<Pair<PR.Stone, int > > >(PRCardDialog.INFO_TYPE.STONE_RESULT, stone);
 						}
 						_arrCell = PRDeck.Instance.GetMyCards();

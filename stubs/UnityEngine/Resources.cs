@@ -224,7 +224,7 @@ namespace UnityEngine
 
     internal static class Placeholders
     {
-        const int MaxDepth = 4, Count = 10;
+        const int MaxDepth = 4, Count = 10, AssetCount = 64;   // arrays of assets (clips, sprites) stay null elements, as many as the enums that index them need
 
         internal static GameObject Make(string name, Transform parent, int depth)
         {
@@ -279,7 +279,7 @@ namespace UnityEngine
             foreach (FieldInfo f in Reflect.Fields(type, true))
             {
                 object v = f.GetValue(target);
-                if (v == null)
+                if (v == null && !(f.FieldType == typeof(GameObject) && SetByScript(f)))
                 {
                     object made = Make(f.FieldType, f.Name, owner, depth, nesting);
                     if (made != null) f.SetValue(target, made);
@@ -287,6 +287,23 @@ namespace UnityEngine
                 else if (v is IList list && (f.FieldType.IsArray || Reflect.IsList(f.FieldType)))
                     FillList(list, ElementType(f.FieldType), f.Name, owner, depth, nesting);
             }
+        }
+
+        // A GameObject field the script sets itself (stfld outside its constructors) is left unassigned in its prefab.
+        static bool SetByScript(FieldInfo f)
+        {
+            byte[] token = BitConverter.GetBytes(f.MetadataToken);
+            var types = new List<Type> { f.DeclaringType };
+            types.AddRange(f.DeclaringType.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic));
+            foreach (Type t in types)
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+                    if (il == null) continue;
+                    for (int i = 0; i + 4 < il.Length; i++)
+                        if (il[i] == 0x7D && il[i + 1] == token[0] && il[i + 2] == token[1] && il[i + 3] == token[2] && il[i + 4] == token[3]) return true;
+                }
+            return false;
         }
 
         static Type ElementType(Type t) { return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0]; }
@@ -318,11 +335,12 @@ namespace UnityEngine
             {
                 Type et = ElementType(t);
                 IList list;
-                if (t.IsArray) list = Array.CreateInstance(et, Count);
+                int count = typeof(Object).IsAssignableFrom(et) && et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et) ? AssetCount : Count;
+                if (t.IsArray) list = Array.CreateInstance(et, count);
                 else
                 {
                     list = (IList)Activator.CreateInstance(t);
-                    for (int i = 0; i < Count; i++) list.Add(et.IsValueType ? Activator.CreateInstance(et) : null);
+                    for (int i = 0; i < count; i++) list.Add(et.IsValueType ? Activator.CreateInstance(et) : null);
                 }
                 FillList(list, et, name, owner, depth, nesting);
                 return list;
