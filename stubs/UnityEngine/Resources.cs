@@ -289,7 +289,7 @@ namespace UnityEngine
             }
         }
 
-        // A GameObject field the script sets itself (stfld outside its constructors) is left unassigned in its prefab.
+        // A GameObject field the script sets itself to an object (stfld not after ldnull) is left unassigned in its prefab.
         static bool SetByScript(FieldInfo f)
         {
             byte[] token = BitConverter.GetBytes(f.MetadataToken);
@@ -301,7 +301,7 @@ namespace UnityEngine
                     byte[] il = m.GetMethodBody()?.GetILAsByteArray();
                     if (il == null) continue;
                     for (int i = 0; i + 4 < il.Length; i++)
-                        if (il[i] == 0x7D && il[i + 1] == token[0] && il[i + 2] == token[1] && il[i + 3] == token[2] && il[i + 4] == token[3]) return true;
+                        if (il[i] == 0x7D && (i == 0 || il[i - 1] != 0x14) && il[i + 1] == token[0] && il[i + 2] == token[1] && il[i + 3] == token[2] && il[i + 4] == token[3]) return true;
                 }
             return false;
         }
