@@ -289,6 +289,12 @@ namespace UnityEngine
             }
         }
 
+        static bool NamedAfter(string type, string field)
+        {
+            int prefix = type.Length - field.Length;
+            return prefix > 0 && string.Equals(type.Substring(prefix), field, StringComparison.OrdinalIgnoreCase) && type.Take(prefix).All(char.IsUpper);
+        }
+
         // A GameObject field the script sets itself to an object (stfld not after ldnull) is left unassigned in its prefab.
         static bool SetByScript(FieldInfo f)
         {
@@ -328,6 +334,8 @@ namespace UnityEngine
             {
                 Type ct = Concrete(t);
                 if (ct == null || depth >= MaxDepth) return null;
+                // the game's subclass of the field's type named after the field behind a capitals prefix (_stoneTblView: PRStoneTblView), if any
+                ct = Scripts.All.FirstOrDefault(s => s != t && t.IsAssignableFrom(s) && NamedAfter(s.Name, name.TrimStart('_'))) ?? ct;
                 return AddMissing(Make(name, owner.tr, depth + 1), ct);
             }
             if (typeof(Object).IsAssignableFrom(t)) return null;
