@@ -132,12 +132,23 @@ namespace UnityEngine
             if (name == null) return null;
             if (!name.Contains('/')) return EngineHost.LiveObjects().FirstOrDefault(g => g.name == name);
             string[] segs = name.Trim('/').Split('/');
-            string rest = string.Join("/", segs.Skip(1));
             IEnumerable<GameObject> starts = name.StartsWith("/") ? EngineHost.roots.Where(g => g.Live) : EngineHost.LiveObjects();
             foreach (GameObject g in starts.Where(g => g.name == segs[0]).ToList())
             {
-                Transform t = rest.Length == 0 ? g.tr : g.tr.Find(rest, false);
-                if (t != null && t.go.activeInHierarchy) return t.go;
+                GameObject found = ActiveAt(g.tr, segs, 1);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        // The active object at the path's rest under t, trying each child of a repeated name.
+        static GameObject ActiveAt(Transform t, string[] segs, int i)
+        {
+            if (i == segs.Length) return t.go.activeInHierarchy ? t.go : null;
+            foreach (Transform c in t.children.Where(c => c.go.name == segs[i]).ToList())
+            {
+                GameObject found = ActiveAt(c, segs, i + 1);
+                if (found != null) return found;
             }
             return null;
         }
