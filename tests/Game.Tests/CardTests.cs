@@ -88,7 +88,8 @@ public class CardTests
 		GameFixture.Tap(_host, deco, "onDown", 8);
 		_host.Execute("wait 0.1");
 		GameFixture.Tap(_host, deco, "onUp");
-		Assert.Equal(1, deco._select.transform.childCount);
+		Assert.Equal("1", GameFixture.Digits(deco._select));
+		Assert.Equal("10", GameFixture.Digits(deco._coin));
 		int[] preview = card.GetStatusByLevel(false, 2).Select(s => s.Value).ToArray();
 		GameFixture.Tap(_host, deco, "onClicked", 0);
 		_host.Execute("wait 1");
@@ -245,5 +246,19 @@ public class CardTests
 		string[] owned = User["collection"].Select(t => (string)t).ToArray();
 		Assert.Equal(owned.OrderBy(s => s), PRDeck.Instance.GetConstCards().Where(c => c.IsCollect).Select(c => c.UID).OrderBy(s => s));
 		Assert.NotNull(Object.FindObjectOfType<PRCardCollectionView>());
+	}
+
+	[Fact]
+	public void StoneTabCountsEachBrandAndDescribesAStone()
+	{
+		_host = _game.Home(Server.ReturningUserId);
+		GameFixture.Tap(_host, Object.FindObjectOfType<PRMainBackLayout>(), "btnItemTouch");
+		_host.Execute("wait 1");
+		PRStoneCell lovely = Object.FindObjectsOfType<PRStoneCell>().First(c => c.transform.GetSiblingIndex() == 0);
+		string[] counts = new[] { "btn1", "btn2", "btn3" }.Select(b => GameFixture.Digits(lovely.transform.Find(b + "/numCount").GetComponent<dNumber>())).ToArray();
+		Assert.Equal(new[] { "SMALL", "MEDIUM", "LARGE" }.Select(size => User["stones"]["LOVELY"][size].ToString()), counts);
+
+		GameFixture.Tap(_host, lovely, "btnTouch", 2);
+		Assert.Equal(PR.GetStoneDesc(PR.Stone.LOVELY_LARGE), Object.FindObjectOfType<PRStoneDescDialog>()._txtDesc.text);
 	}
 }
