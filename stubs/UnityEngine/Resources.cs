@@ -224,7 +224,7 @@ namespace UnityEngine
 
     internal static class Placeholders
     {
-        const int MaxDepth = 4, Count = 10, AssetCount = 64;   // arrays of assets (clips, sprites) stay null elements, as many as the enums that index them need
+        const int MaxDepth = 4, Count = 10, Clips = 64;   // a sound table (AudioClip[]) is indexed by an enum of sounds
 
         internal static GameObject Make(string name, Transform parent, int depth)
         {
@@ -343,12 +343,11 @@ namespace UnityEngine
             {
                 Type et = ElementType(t);
                 IList list;
-                int count = typeof(Object).IsAssignableFrom(et) && et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et) ? AssetCount : Count;
-                if (t.IsArray) list = Array.CreateInstance(et, count);
+                if (t.IsArray) list = Array.CreateInstance(et, et == typeof(AudioClip) ? Clips : Count);
                 else
                 {
                     list = (IList)Activator.CreateInstance(t);
-                    for (int i = 0; i < count; i++) list.Add(et.IsValueType ? Activator.CreateInstance(et) : null);
+                    for (int i = 0; i < Count; i++) list.Add(et.IsValueType ? Activator.CreateInstance(et) : null);
                 }
                 FillList(list, et, name, owner, depth, nesting);
                 return list;
