@@ -20,10 +20,20 @@ public class CardTests
 
 	JObject User { get { return _game.Server.User(Server.ReturningUserId); } }
 
+	// The returning user's cards are all in units: before login it gets two more (c7 1_1_1 at max level, c8 6_1_1) and a free pet p4 (7_1_3).
+	void Home()
+	{
+		_host = _game.Start(Server.ReturningUserId);
+		User["cards"]["c7"] = new JObject { ["cardid"] = "1_1_1", ["level"] = 5, ["exp"] = 600, ["intimacy"] = 10, ["pet"] = null };
+		User["cards"]["c8"] = new JObject { ["cardid"] = "6_1_1", ["level"] = 2, ["exp"] = 80, ["intimacy"] = 0, ["pet"] = null };
+		User["pets"]["p4"] = new JObject { ["petid"] = "7_1_3", ["level"] = 1, ["card"] = null };
+		GameFixture.TapStart(_host);
+	}
+
 	// Home, the card screen (bottom button 1), then its menu button: 0 exchange, 2 deco, 3 evolve, 4 pet, 5 sell, 6 list.
 	PRCardListLayout Open(int button)
 	{
-		_host = _game.Home(Server.ReturningUserId);
+		Home();
 		Assert.Equal("", GameFixture.Tap(_host, Object.FindObjectOfType<PRMainBackLayout>(), "btnBottomTouch", 1));
 		_host.Execute("wait 1");
 		Assert.Equal("", GameFixture.Tap(_host, Object.FindObjectOfType<PRCardLayout>(), "onBtnTouch", button));
@@ -236,7 +246,7 @@ public class CardTests
 	[Fact]
 	public void CollectionMarksTheCardsTheServerListsByCharacter()
 	{
-		_host = _game.Home(Server.ReturningUserId);
+		Home();
 		GameFixture.Tap(_host, Object.FindObjectOfType<PRMainBackLayout>(), "btnBottomTouch", 5);
 		_host.Execute("wait 1");
 		GameFixture.Tap(_host, Object.FindObjectOfType<PRMenuView>(), "btnMenuTouch", 1);
