@@ -216,7 +216,12 @@ namespace UnityEngine
         public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index)
+        {
+            // On a placeholder a missing index makes the blank children, as Find does for a missing path.
+            while (index >= children.Count && go.placeholderDepth >= 0) Placeholders.Make(go.name + " (" + children.Count + ")", this, go.placeholderDepth + 1);
+            return children[index];
+        }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTr) if (t == p) return true; return false; }
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
