@@ -72,6 +72,10 @@ namespace Player
 					PRTutorialScene tutorial = EngineHost.CreatePlaceholder("PRTutorialScene").AddComponent<PRTutorialScene>();
 					PRCanvas tutorialCanvas = AddCanvas();
 					AddActionManager(tutorialCanvas, "InputAction", tutorial.Dialog.GetComponent<PRScriptLayout>(), "TouchBegin");
+					// The nickname form: its OK button hands the input's text object to EnterNickname.
+					InputField nick = tutorial.Nickname.transform.Find("InputField").gameObject.AddComponent<InputField>();
+					nick.textComponent = nick.transform.Find("Text").gameObject.AddComponent<Text>();
+					tutorial.Nickname.transform.Find("btnOk").gameObject.AddComponent<Button>().onClick.AddListener(() => tutorial.EnterNickname(nick.textComponent.gameObject));
 					break;
 				case "PRGameLoadingScene":
 					// Song loading: MSGameLoadingScene loads the chart, music and art, then loads PRGameScene.

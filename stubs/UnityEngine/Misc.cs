@@ -59,7 +59,8 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal AudioClip() { }
-        public float length { get; internal set; }
+        // A blank placeholder for missing sound lasts a few seconds, so the code's timers on clip lengths run as with real clips.
+        public float length { get; internal set; } = 5f;
     }
 
     public sealed class AudioSource : Behaviour

@@ -71,7 +71,8 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         string value = "";
-        public string text { get { return value; } set { this.value = value ?? ""; } }
+        public Text textComponent;   // shows the typed text, as in Unity
+        public string text { get { return value; } set { this.value = value ?? ""; if (textComponent != null) textComponent.text = this.value; } }
     }
 
     public class Slider : Selectable
