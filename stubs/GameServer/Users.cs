@@ -164,10 +164,6 @@ namespace GameServer
             }
             if (user["booster"].Type == JTokenType.Object) goods["booster"] = user["booster"].DeepClone();
 
-            JObject collections = new JObject();
-            for (int grade = 1; grade <= 7; grade++)
-                collections[grade.ToString()] = user["collection"].Count(id => (int?)Info["cardinfo"][(string)id]?["grade"] == grade);
-
             JObject units = new JObject();
             foreach (string slot in Slots)
             {
@@ -194,7 +190,7 @@ namespace GameServer
                 },
                 ["profile"] = new JObject
                 {
-                    ["nick"] = user["nick"], ["comment"] = user["comment"], ["playCnt"] = user["playCnt"], ["collections"] = collections
+                    ["nick"] = user["nick"], ["comment"] = user["comment"], ["playCnt"] = user["playCnt"], ["collections"] = Collections(user)
                 },
                 ["account"] = new JObject { ["email"] = user["email"], ["sso"] = user["sso"] },
                 ["serverTS"] = now,
@@ -212,6 +208,15 @@ namespace GameServer
             };
             if (attend != null) init["attend"] = attend;
             return init;
+        }
+
+        /// <summary>The count of collected cards of each grade, "1".."7".</summary>
+        JObject Collections(JObject user)
+        {
+            JObject collections = new JObject();
+            for (int grade = 1; grade <= 7; grade++)
+                collections[grade.ToString()] = user["collection"].Count(id => (int?)Info["cardinfo"][(string)id]?["grade"] == grade);
+            return collections;
         }
 
         /// <summary>The first reply of a server day (UTC) after the tutorial stamps the card and sends its reward as a gift.</summary>
