@@ -41,7 +41,7 @@ namespace GameServer
             return profile;
         }
 
-        JObject Friends(JObject user, string list, bool isFriend)
+        JObject FriendSection(JObject user, string list, bool isFriend)
         {
             JObject section = new JObject();
             foreach (JObject other in user[list].Select(id => FindUser((string)id)).Where(other => other != null))
@@ -49,25 +49,25 @@ namespace GameServer
             return section;
         }
 
-        static bool Has(JObject user, string list, string userid) { return user[list].Any(id => (string)id == userid); }
+        static bool Listed(JObject user, string list, string userid) { return user[list].Any(id => (string)id == userid); }
 
-        static void Drop(JObject user, string list, string userid)
+        static void Unlist(JObject user, string list, string userid)
         {
             foreach (JToken id in user[list].Where(id => (string)id == userid).ToList()) id.Remove();
         }
 
         void FriendList(Call call)
         {
-            call.Result["request"] = Friends(call.User, "requests", false);
-            call.Result["list"] = Friends(call.User, "friends", true);
-            call.Result["invite"] = Friends(call.User, "invites", false);
+            call.Result["request"] = FriendSection(call.User, "requests", false);
+            call.Result["list"] = FriendSection(call.User, "friends", true);
+            call.Result["invite"] = FriendSection(call.User, "invites", false);
         }
 
         /// <summary>{friendid}: the request becomes a friendship on both sides, while both lists have room.</summary>
         void Accept(Call call)
         {
             JObject user = call.User, other = FindUser((string)call.Req["friendid"]);
-            if (other == null || !Has(user, "requests", (string)other["userid"]))
+            if (other == null || !Listed(user, "requests", (string)other["userid"]))
             {
                 call.Fail(2, "友達申請が見つかりません。");
                 return;
@@ -87,13 +87,13 @@ namespace GameServer
         {
             string friendid = (string)call.Req["friendid"];
             JObject other = FindUser(friendid);
-            if (other == null || !Has(call.User, mine, friendid))
+            if (other == null || !Listed(call.User, mine, friendid))
             {
                 call.Fail(2, "該当するユーザーが見つかりません。");
                 return;
             }
-            Drop(call.User, mine, friendid);
-            Drop(other, theirs, (string)call.User["userid"]);
+            Unlist(call.User, mine, friendid);
+            Unlist(other, theirs, (string)call.User["userid"]);
         }
 
         /// <summary>{friendtag}: the user with that tag (typed alone or as nick#tag), else no friend entry.</summary>
@@ -103,7 +103,7 @@ namespace GameServer
             tag = tag.Substring(tag.LastIndexOf('#') + 1);
             JObject found = _users.Values.FirstOrDefault(user => (string)user["tag"] == tag);
             if (found != null)
-                call.Result["friend"] = new JObject { [(string)found["userid"]] = new JObject { ["isFriend"] = Has(found, "friends", (string)call.User["userid"]), ["profile"] = Profile(found) } };
+                call.Result["friend"] = new JObject { [(string)found["userid"]] = new JObject { ["isFriend"] = Listed(found, "friends", (string)call.User["userid"]), ["profile"] = Profile(found) } };
         }
 
         /// <summary>{friendid}: the user's invite, a request on the other side; none to oneself, a friend, or one already pending either way.</summary>
@@ -113,9 +113,9 @@ namespace GameServer
             string userid = (string)user["userid"];
             if (other == null || other == user)
                 call.Fail(2, "該当するユーザーが見つかりません。");
-            else if (Has(other, "friends", userid))
+            else if (Listed(other, "friends", userid))
                 call.Fail(4, "すでに友達です。");
-            else if (Has(other, "requests", userid) || Has(other, "invites", userid))
+            else if (Listed(other, "requests", userid) || Listed(other, "invites", userid))
                 call.Fail(5, "すでに友達申請中です。");
             else
             {
