@@ -505,6 +505,7 @@ public class PRShop : MSShop, dAdapter
 				{
 					PRUI.Instance.SetUITouch(false);
 					SA_Singleton<AndroidInAppPurchaseManager>.instance.consume(result.purchase.SKU);
+					this._inAppHandler(status, json);
 				}
 			});
 			return;

@@ -36,11 +36,15 @@ public class AndroidInAppPurchaseManager
 		});
 	}
 
-	// Nothing is paid here: every purchase ends unpaid.
+	// Nothing is paid here: every purchase ends unpaid, unless a test's own call paid this SKU's next one.
 	public void purchase(string SKU)
 	{
-		PluginCallback.NextFrame(() => ActionProductPurchased(
-			new BillingResult(BillingResult.USER_CANCELED, "Purchase not paid.", new GooglePurchaseTemplate { SKU = SKU })));
+		GooglePurchaseTemplate paid = paidForTest != null && paidForTest.SKU == SKU ? paidForTest : null;
+		paidForTest = null;
+		if (paid != null) inventory.purchases.Add(paid);
+		PluginCallback.NextFrame(() => ActionProductPurchased(paid != null
+			? new BillingResult(BillingResult.OK, "Purchased.", paid)
+			: new BillingResult(BillingResult.USER_CANCELED, "Purchase not paid.", new GooglePurchaseTemplate { SKU = SKU })));
 	}
 
 	public void consume(string SKU)
@@ -62,5 +66,12 @@ public class AndroidInAppPurchaseManager
 	public void SetPurchasedForTest(GooglePurchaseTemplate purchase)
 	{
 		inventory.purchases.Add(purchase);
+	}
+
+	// For tests only: the next purchase of this SKU ends paid with it. No game, player or setting calls it.
+	GooglePurchaseTemplate paidForTest;
+	public void PayNextPurchaseForTest(GooglePurchaseTemplate purchase)
+	{
+		paidForTest = purchase;
 	}
 }
