@@ -75,10 +75,8 @@ public class PRMailBoxCell : dTableViewCell
                     PRMailBoxRewardDialog component = popupObj.GetComponent<PRMailBoxRewardDialog>();
                     component.initReward(arg);
 
-                    // Walks four parents up to reach the popup, so this depends on the cell
-                    // staying at that depth inside the table view.
-                    Transform parent = this.transform.parent.parent.parent.parent;
-                    PRMailBoxPopup prMailBox = parent.gameObject.GetComponent<PRMailBoxPopup>();
+                    // The open popup is found by type, whatever the cell's depth inside the table view.
+                    PRMailBoxPopup prMailBox = FindObjectOfType<PRMailBoxPopup>();
                     prMailBox.InitGift();
                 }
             }

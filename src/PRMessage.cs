@@ -212,8 +212,8 @@ public class PRMessage
 			_target = PRMessage.Instance.GetTarget(_targetStr);					//상세화면 타켓
 
 			JToken token;
-			// Only an object-typed detail is read; anything else leaves Detail empty, never null.
-			if(json.TryGetValue("detail", out token) && token.Type == JTokenType.Object)
+			// Only a string detail (the notice page's URL) is read; anything else leaves Detail empty, never null.
+			if(json.TryGetValue("detail", out token) && token.Type == JTokenType.String)
 			{
 				_detail = token.Value<string>();				//공지사항 Javascript로 처리할 JSON  (only PUBLIC_NOTICE Type)
 			}

@@ -203,7 +203,7 @@ namespace Player
 
 		static string FullPath(Transform t) { return t.parent == null ? "/" + t.name : FullPath(t.parent) + "/" + t.name; }
 
-		// One line per active object: indent, full path, the Text's or InputField's text in quotes, the Image's sprite in brackets.
+		// One line per active object: indent, full path, the Text's or InputField's text in quotes, the Image's sprite in brackets, a Slider's =value, a web view's <url>.
 		static void Show(GameObject go, string path, int depth, StringBuilder sb)
 		{
 			if (!go.activeSelf) return;
@@ -214,6 +214,10 @@ namespace Player
 			else if (fields.Length > 0) sb.Append(" \"").Append(fields[0].text).Append('"');
 			Image[] images = go.GetComponents<Image>();
 			if (images.Length > 0 && images[0].sprite != null) sb.Append(" [").Append(images[0].sprite.name).Append(']');
+			Slider[] sliders = go.GetComponents<Slider>();
+			if (sliders.Length > 0) sb.Append(" =").Append(sliders[0].value);
+			WebViewObject[] webViews = go.GetComponents<WebViewObject>();
+			if (webViews.Length > 0) sb.Append(" <").Append(webViews[0].url).Append('>');
 			sb.Append('\n');
 			Transform t = go.transform;
 			for (int i = 0; i < t.childCount; i++)

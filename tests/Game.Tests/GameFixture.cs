@@ -28,8 +28,8 @@ public class GameFixture : IDisposable
 	}
 
 	// A new process of the game: the game's static singletons dropped, the saved data replaced
-	// (pref_userid set when userid is given), PRSplashScene loaded and the title shown.
-	public PlayerHost Start(string userid)
+	// (pref_userid set when userid is given, or the prefs given), PRSplashScene loaded and the title shown.
+	public PlayerHost Start(string userid, JObject prefs = null)
 	{
 		EngineHost.Reset();
 		foreach (Type type in typeof(PRApplication).Assembly.GetTypes())
@@ -39,8 +39,8 @@ public class GameFixture : IDisposable
 		PRApplication.IsResultView = false;
 		if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
 		Directory.CreateDirectory(DataPath);
-		if (userid != null)
-			File.WriteAllText(Path.Combine(DataPath, "playerprefs.json"), new JObject { { "pref_userid", userid } }.ToString());
+		if (userid != null || prefs != null)
+			File.WriteAllText(Path.Combine(DataPath, "playerprefs.json"), (prefs ?? new JObject { { "pref_userid", userid } }).ToString());
 		lock (Server.Received) Server.Received.Clear();
 		Server.StatusOverride = null;
 		Server.ResetUsers();
@@ -51,9 +51,9 @@ public class GameFixture : IDisposable
 	}
 
 	// Start as the user and tap the title's start: the home screen (PRMainView) for a returning user.
-	public PlayerHost Home(string userid)
+	public PlayerHost Home(string userid, JObject prefs = null)
 	{
-		PlayerHost host = Start(userid);
+		PlayerHost host = Start(userid, prefs);
 		TapStart(host);
 		return host;
 	}
