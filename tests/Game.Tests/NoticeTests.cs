@@ -92,6 +92,7 @@ public class NoticeTests
 		Assert.Equal("運営からのプレゼント", dialog._txtDesc.text);
 		Assert.False(dialog._viewMulti.activeSelf);
 		Assert.DoesNotContain(PRGift.Instance.GetGifts(), g => g.UID == "g1");
+		Assert.Equal("イベント報酬", Text(Object.FindObjectsOfType<PRMailBoxPopup>().Single().GetComponentInChildren<PRMailBoxCell>(), "txtReward"));
 
 		int left = ((JObject)User["gifts"]).Count;
 		GameFixture.Tap(host, popup, "btnReceiveAllTouch");
