@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VacuumShaders.CurvedWorld;
 
@@ -15,6 +16,7 @@ namespace Player
 	{
 		static GameServer.Server _server;
 		static string _dataPath;
+		bool _dragging;   // a pointer drag since the last press
 
 		// Starts the server stand-in on a free loopback port unless a URL is given; the game reads MS_SERVER_URL.
 		// A server started here is new and empty, so the saved data (user id, cached URLs) starts empty too, unless PERSISTENT_DATA_PATH is set.
@@ -157,9 +159,9 @@ namespace Player
 					string path = Token(line, ref pos);
 					GameObject go = Find(path);
 					if (go == null) return "error: no object " + path;
-					InputField[] fields = go.GetComponents<InputField>();
-					if (fields.Length == 0) return "error: no InputField at " + path;
-					fields[0].text = Rest(line, pos, false);
+					InputField field = go.GetComponent<InputField>();   // a placeholder gets the prefab's field
+					if (field == null) return "error: no InputField at " + path;
+					field.text = Rest(line, pos, false);
 					return "";
 				}
 				case "touch":
@@ -168,6 +170,29 @@ namespace Player
 					float y = float.Parse(Token(line, ref pos), CultureInfo.InvariantCulture);
 					TouchPhase phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), Token(line, ref pos), true);
 					EngineHost.QueueTouch(new Vector2(x, y), phase);
+					return "";
+				}
+				case "pointer":
+				{
+					// The EventSystem's pointer events to the object's handlers: down, drag (moves from the press), up (ends a drag).
+					string path = Token(line, ref pos), phase = Token(line, ref pos), x = Token(line, ref pos), y = Token(line, ref pos);
+					GameObject go = Find(path);
+					if (go == null) return "error: no object " + path;
+					if (y == null) return "error: pointer PATH down|drag|up X Y";
+					PointerEventData data = new PointerEventData(null) { position = new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture)) };
+					if (phase == "down") foreach (IPointerDownHandler handler in go.GetComponents<IPointerDownHandler>()) handler.OnPointerDown(data);
+					else if (phase == "drag")
+					{
+						_dragging = true;
+						foreach (IDragHandler handler in go.GetComponents<IDragHandler>()) handler.OnDrag(data);
+					}
+					else if (phase == "up")
+					{
+						foreach (IPointerUpHandler handler in go.GetComponents<IPointerUpHandler>()) handler.OnPointerUp(data);
+						if (_dragging) foreach (IEndDragHandler handler in go.GetComponents<IEndDragHandler>()) handler.OnEndDrag(data);
+						_dragging = false;
+					}
+					else return "error: pointer PATH down|drag|up X Y";
 					return "";
 				}
 				case "pause":

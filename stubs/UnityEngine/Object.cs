@@ -49,6 +49,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly Transform tr;
         [NonSerialized] internal bool asset, keepOnLoad, active = true;
         [NonSerialized] internal int placeholderDepth = -1;
+        [NonSerialized] bool scriptOnDemand;   // a placeholder takes one game script on demand: code trying one script, then another, finds the first
 
         public GameObject() : this("New Game Object", false) { }
         public GameObject(string name) : this(name, false) { }
@@ -92,7 +93,11 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = Existing(type);
-            return c == null && placeholderDepth >= 0 ? Placeholders.AddMissing(this, type) : c;
+            if (c != null || placeholderDepth < 0) return c;
+            if (Scripts.IsGameType(type) && scriptOnDemand) return null;
+            c = Placeholders.AddMissing(this, type);
+            scriptOnDemand |= c != null && Scripts.IsGameType(type);
+            return c;
         }
         internal Component Existing(Type type)
         {
@@ -100,7 +105,11 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+        public T GetComponentInChildren<T>()
+        {
+            T c = GetComponentsInChildren<T>().FirstOrDefault();
+            return c == null && placeholderDepth >= 0 ? GetComponent<T>() : c;   // a placeholder's own, as GetComponent adds it
+        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

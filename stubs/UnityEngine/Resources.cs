@@ -224,7 +224,7 @@ namespace UnityEngine
 
     internal static class Placeholders
     {
-        const int MaxDepth = 4, Count = 10;
+        const int MaxDepth = 4, Count = 10, Clips = 64;   // a sound table (AudioClip[]) is indexed by an enum of sounds
 
         internal static GameObject Make(string name, Transform parent, int depth)
         {
@@ -318,7 +318,7 @@ namespace UnityEngine
             {
                 Type et = ElementType(t);
                 IList list;
-                if (t.IsArray) list = Array.CreateInstance(et, Count);
+                if (t.IsArray) list = Array.CreateInstance(et, et == typeof(AudioClip) ? Clips : Count);
                 else
                 {
                     list = (IList)Activator.CreateInstance(t);

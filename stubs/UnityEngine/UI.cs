@@ -86,8 +86,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IPointerDownHandler, IDragHandler
     {
+        Vector2 pressAt, contentAt;
         public enum MovementType { Unrestricted, Elastic, Clamped }
         public RectTransform content;
         public bool horizontal { get; set; } = true;
@@ -98,6 +99,19 @@ namespace UnityEngine.UI
         public Vector2 velocity { get; set; }
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1f;
+
+        // A drag moves the content with the pointer along the scrolling axes.
+        public void OnPointerDown(PointerEventData eventData)
+        {
+            pressAt = eventData.position;
+            if (content != null) contentAt = content.anchoredPosition;
+        }
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (content == null) return;
+            Vector2 moved = eventData.position - pressAt;
+            content.anchoredPosition = new Vector2(contentAt.x + (horizontal ? moved.x : 0f), contentAt.y + (vertical ? moved.y : 0f));
+        }
     }
 
     public class CanvasScaler : UIBehaviour
