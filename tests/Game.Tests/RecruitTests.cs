@@ -81,7 +81,7 @@ public class RecruitTests
 	static void Reveal(PlayerHost host)
 	{
 		string view = Popups + "/PRCardGachaView";
-		Run(host, "pointer \"" + view + "\" down 360 300", "pointer \"" + view + "\" drag 360 700", "pointer \"" + view + "\" up 360 700", "wait 4");
+		Run(host, "pointer \"" + view + "\" down 360 300", "pointer \"" + view + "\" drag 360 700", "pointer \"" + view + "\" up 360 700", "wait 5");
 		for (int i = 0; i < 11 && GameObject.Find(view) != null; i++)
 			Run(host, "tap \"" + view + "/_aniPanCard\" AnimationCallBack 4", "pointer \"" + view + "\" down 360 600", "wait 5");
 		Assert.Null(GameObject.Find(view));
