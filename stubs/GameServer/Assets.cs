@@ -104,7 +104,7 @@ namespace GameServer
             }
             return new JObject
             {
-                ["version"] = new JObject { ["os"] = new JObject { ["android"] = _data["appVersion"] } },
+                ["version"] = new JObject { ["os"] = new JObject { ["android"] = AppVersion ?? (string)_data["appVersion"] } },
                 ["app_url"] = new JObject { ["os"] = new JObject { ["android"] = Url + "web/app" } },
                 ["resource"] = new JObject { ["android"] = groups },
                 ["asset_cdn"] = Url + "assets/",

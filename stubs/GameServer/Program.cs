@@ -9,9 +9,11 @@ namespace GameServer
         public static void Main(string[] args)
         {
             int port = 0;
+            string appVersion = null;
             for (int i = 0; i + 1 < args.Length; i++)
                 if (args[i] == "--port") port = int.Parse(args[++i]);
-            using (Server server = new Server())
+                else if (args[i] == "--app-version") appVersion = args[++i];
+            using (Server server = new Server { AppVersion = appVersion })
             {
                 Console.WriteLine(server.Start(port));
                 ManualResetEventSlim done = new ManualResetEventSlim();

@@ -49,11 +49,8 @@ namespace GameServer
         void Prepare(JObject user)
         {
             long now = Now;
-            if (user["stamina"].Type == JTokenType.Null)
-            {
-                user["stamina"] = Rank(user)["stamina"];
-                user["staminaTS"] = now;
-            }
+            if (user["stamina"].Type == JTokenType.Null) user["stamina"] = Rank(user)["stamina"];
+            if (user["staminaTS"].Type == JTokenType.Null) user["staminaTS"] = now;
             JArray collection = (JArray)user["collection"];
             foreach (JProperty card in ((JObject)user["cards"]).Properties())
                 if (!collection.Any(id => (string)id == (string)card.Value["cardid"])) collection.Add(card.Value["cardid"]);
