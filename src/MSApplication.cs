@@ -90,7 +90,7 @@ public class MSApplication : dApplication
 		base.OnStop ();
 
 		if (MSAccount.Instance.MaximalStamina > MSAccount.Instance.CurrentStamina) {
-			long remain = MSAccount.Instance.RemainStamina;
+			long remain = MSAccount.Instance.RemainStamina - MSAccount.Instance.RealTime;
             string str = "スタミナフルチャージ！メンバー達が待ってるよ！";
 			string title = "プリシェイ";
             if (remain < 1800) {

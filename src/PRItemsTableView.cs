@@ -88,9 +88,8 @@ public class PRItemsTblView : dTableView, dTableViewDelegate
 		GameObject obj = Instantiate (_cell) as GameObject;
 		PRItemsCell cell = obj.GetComponent<PRItemsCell> ();
 		
-		// The row index is cast straight to Item. This assumes the dictionary keys are the enum
-		// values 0 to Count-1 with no gaps; otherwise the indexer throws.
-		Item item  = (Item)index;
+		// The row index picks the dictionary's index-th key, in the order the server sent them.
+		Item item  = new List<Item>(_dictItems.Keys)[index];
 		cell.SetCell (item, _dictItems[item]);
 		
 		return obj;

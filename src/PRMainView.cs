@@ -90,13 +90,10 @@ public class PRMainView : dLayout, dTableViewDelegate
 	/// </summary>
 	int preMailCount = -1;
 	int preMessageCount = -1;
-	/// <summary>
-	/// Each call appends to arrBanner without clearing it, so repeated refreshes add the same
-	/// banners again.
-	/// </summary>
 	void initBanner()
 	{
 		_tblView.Delegate = this;
+		arrBanner.Clear();
 
 		JObject json = PRAccount.Instance.BannerTable;
 		foreach(var keyValue in json["main"].Value<JObject>())

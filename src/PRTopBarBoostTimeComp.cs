@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows the time left on the active boost item and hides itself when there is none or it has
+/// Shows the time left on the active boost item and hides its text when there is none or it has
 /// expired.
 /// </summary>
 public class PRTopBarBoostTimeComp : MonoBehaviour
@@ -17,14 +17,14 @@ public class PRTopBarBoostTimeComp : MonoBehaviour
         if (PRAccount.Instance.TryGetEnableItem(out item, out time))
         {
             var text = this.GetComponent<Text>();
-            gameObject.SetActive(true);
+            text.enabled = true;
             // Remaining seconds are the item end time minus server time; for example, 3700 gives
             // TimeSpan text 01:01:40.
             _itemTime = time - PRAccount.Instance.RealTime;
 
             if (_itemTime < 0)
             {
-                gameObject.SetActive(false);
+                text.enabled = false;
                 return;
             }
                 
@@ -39,7 +39,7 @@ public class PRTopBarBoostTimeComp : MonoBehaviour
         }
         else
         {
-            gameObject.SetActive(false);
+            GetComponent<Text>().enabled = false;
         }
     }
 }
