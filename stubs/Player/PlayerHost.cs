@@ -86,11 +86,12 @@ namespace Player
 			}
 		}
 
-		// PRCanvas under the Canvas, and the top bar (coin, gem, stamina, level) that no code creates.
+		// PRCanvas under the Canvas, and the top bar (coin, gem, stamina, level, boost timer) that no code creates.
 		static PRCanvas AddCanvas()
 		{
 			PRCanvas canvas = EngineHost.CreatePlaceholder("PRCanvas", GameObject.Find("Canvas").transform).AddComponent<PRCanvas>();
-			EngineHost.CreatePlaceholder("PRTopBarView", GameObject.Find("Canvas").transform).AddComponent<PRTopBarView>();
+			Transform bar = EngineHost.CreatePlaceholder("PRTopBarView", GameObject.Find("Canvas").transform).AddComponent<PRTopBarView>().transform;
+			EngineHost.CreatePlaceholder("txtBoostTime", bar).AddComponent<PRTopBarBoostTimeComp>();
 			return canvas;
 		}
 

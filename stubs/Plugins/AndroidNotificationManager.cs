@@ -9,6 +9,7 @@ public class AndroidNotificationManager
 	public int ScheduleLocalNotification(string title, string message, int seconds)
 	{
 		Scheduled.Add((title, message, seconds));
+		UnityEngine.Debug.Log("LocalNotification \"" + title + "\" in " + seconds + " s: " + message);
 		return Scheduled.Count;
 	}
 

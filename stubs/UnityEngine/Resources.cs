@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -289,6 +290,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A field typed as a game base class holds the one game subclass whose name has each word of the field's name (_itemTblView: PRItemsTblView).</summary>
+        static Type Subclass(Type t, string name)
+        {
+            if (!Scripts.IsGameType(t)) return null;
+            string[] words = Regex.Split(name.TrimStart('_'), "(?<=[a-z0-9])(?=[A-Z])");
+            Type[] found = Scripts.All.Where(s => s != t && t.IsAssignableFrom(s) && words.All(w => s.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0)).ToArray();
+            return found.Length == 1 ? found[0] : null;
+        }
+
         static Type ElementType(Type t) { return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0]; }
 
         static bool Fillable(Type t)
@@ -309,7 +319,7 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(t))
             {
-                Type ct = Concrete(t);
+                Type ct = Concrete(Subclass(t, name) ?? t);
                 if (ct == null || depth >= MaxDepth) return null;
                 return AddMissing(Make(name, owner.tr, depth + 1), ct);
             }

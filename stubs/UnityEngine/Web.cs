@@ -262,7 +262,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static string LastOpenedURL { get; internal set; }
-        public static void OpenURL(string url) { LastOpenedURL = url; }
+        public static void OpenURL(string url) { LastOpenedURL = url; Debug.Log("OpenURL " + url); }
         public static string persistentDataPath
         {
             get
