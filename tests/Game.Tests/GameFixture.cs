@@ -43,6 +43,7 @@ public class GameFixture : IDisposable
 			File.WriteAllText(Path.Combine(DataPath, "playerprefs.json"), new JObject { { "pref_userid", userid } }.ToString());
 		lock (Server.Received) Server.Received.Clear();
 		Server.StatusOverride = null;
+		Server.AppVersion = null;
 		Server.ResetUsers();
 		PlayerHost host = new PlayerHost();
 		host.Boot();
