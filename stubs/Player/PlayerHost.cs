@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VacuumShaders.CurvedWorld;
 
@@ -15,6 +16,7 @@ namespace Player
 	{
 		static GameServer.Server _server;
 		static string _dataPath;
+		bool _dragging;   // a pointer drag since the last press
 
 		// Starts the server stand-in on a free loopback port unless a URL is given; the game reads MS_SERVER_URL.
 		// A server started here is new and empty, so the saved data (user id, cached URLs) starts empty too, unless PERSISTENT_DATA_PATH is set.
@@ -72,6 +74,10 @@ namespace Player
 					PRTutorialScene tutorial = EngineHost.CreatePlaceholder("PRTutorialScene").AddComponent<PRTutorialScene>();
 					PRCanvas tutorialCanvas = AddCanvas();
 					AddActionManager(tutorialCanvas, "InputAction", tutorial.Dialog.GetComponent<PRScriptLayout>(), "TouchBegin");
+					// The nickname form: its OK button hands the input's text object to EnterNickname.
+					InputField nick = tutorial.Nickname.transform.Find("InputField").gameObject.AddComponent<InputField>();
+					nick.textComponent = nick.transform.Find("Text").gameObject.AddComponent<Text>();
+					tutorial.Nickname.transform.Find("btnOk").gameObject.AddComponent<Button>().onClick.AddListener(() => tutorial.EnterNickname(nick.textComponent.gameObject));
 					break;
 				case "PRGameLoadingScene":
 					// Song loading: MSGameLoadingScene loads the chart, music and art, then loads PRGameScene.
@@ -86,11 +92,12 @@ namespace Player
 			}
 		}
 
-		// PRCanvas under the Canvas, and the top bar (coin, gem, stamina, level) that no code creates.
+		// PRCanvas under the Canvas, and the top bar (coin, gem, stamina, level, boost timer) that no code creates.
 		static PRCanvas AddCanvas()
 		{
 			PRCanvas canvas = EngineHost.CreatePlaceholder("PRCanvas", GameObject.Find("Canvas").transform).AddComponent<PRCanvas>();
-			EngineHost.CreatePlaceholder("PRTopBarView", GameObject.Find("Canvas").transform).AddComponent<PRTopBarView>();
+			Transform bar = EngineHost.CreatePlaceholder("PRTopBarView", GameObject.Find("Canvas").transform).AddComponent<PRTopBarView>().transform;
+			EngineHost.CreatePlaceholder("txtBoostTime", bar).AddComponent<PRTopBarBoostTimeComp>();
 			return canvas;
 		}
 
@@ -157,9 +164,9 @@ namespace Player
 					string path = Token(line, ref pos);
 					GameObject go = Find(path);
 					if (go == null) return "error: no object " + path;
-					InputField[] fields = go.GetComponents<InputField>();
-					if (fields.Length == 0) return "error: no InputField at " + path;
-					fields[0].text = Rest(line, pos, false);
+					InputField field = go.GetComponent<InputField>();   // a placeholder gets the prefab's field
+					if (field == null) return "error: no InputField at " + path;
+					field.text = Rest(line, pos, false);
 					return "";
 				}
 				case "touch":
@@ -168,6 +175,29 @@ namespace Player
 					float y = float.Parse(Token(line, ref pos), CultureInfo.InvariantCulture);
 					TouchPhase phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), Token(line, ref pos), true);
 					EngineHost.QueueTouch(new Vector2(x, y), phase);
+					return "";
+				}
+				case "pointer":
+				{
+					// The EventSystem's pointer events to the object's handlers: down, drag (moves from the press), up (ends a drag).
+					string path = Token(line, ref pos), phase = Token(line, ref pos), x = Token(line, ref pos), y = Token(line, ref pos);
+					GameObject go = Find(path);
+					if (go == null) return "error: no object " + path;
+					if (y == null) return "error: pointer PATH down|drag|up X Y";
+					PointerEventData data = new PointerEventData(null) { position = new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture)) };
+					if (phase == "down") foreach (IPointerDownHandler handler in go.GetComponents<IPointerDownHandler>()) handler.OnPointerDown(data);
+					else if (phase == "drag")
+					{
+						_dragging = true;
+						foreach (IDragHandler handler in go.GetComponents<IDragHandler>()) handler.OnDrag(data);
+					}
+					else if (phase == "up")
+					{
+						foreach (IPointerUpHandler handler in go.GetComponents<IPointerUpHandler>()) handler.OnPointerUp(data);
+						if (_dragging) foreach (IEndDragHandler handler in go.GetComponents<IEndDragHandler>()) handler.OnEndDrag(data);
+						_dragging = false;
+					}
+					else return "error: pointer PATH down|drag|up X Y";
 					return "";
 				}
 				case "pause":
@@ -203,7 +233,7 @@ namespace Player
 
 		static string FullPath(Transform t) { return t.parent == null ? "/" + t.name : FullPath(t.parent) + "/" + t.name; }
 
-		// One line per active object: indent, full path, the Text's or InputField's text in quotes, the Image's sprite in brackets.
+		// One line per active object: indent, full path, the Text's or InputField's text in quotes, the Image's sprite in brackets, a Slider's =value, a web view's <url>.
 		static void Show(GameObject go, string path, int depth, StringBuilder sb)
 		{
 			if (!go.activeSelf) return;
@@ -214,6 +244,10 @@ namespace Player
 			else if (fields.Length > 0) sb.Append(" \"").Append(fields[0].text).Append('"');
 			Image[] images = go.GetComponents<Image>();
 			if (images.Length > 0 && images[0].sprite != null) sb.Append(" [").Append(images[0].sprite.name).Append(']');
+			Slider[] sliders = go.GetComponents<Slider>();
+			if (sliders.Length > 0) sb.Append(" =").Append(sliders[0].value);
+			WebViewObject[] webViews = go.GetComponents<WebViewObject>();
+			if (webViews.Length > 0) sb.Append(" <").Append(webViews[0].url).Append('>');
 			sb.Append('\n');
 			Transform t = go.transform;
 			for (int i = 0; i < t.childCount; i++)

@@ -49,6 +49,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly Transform tr;
         [NonSerialized] internal bool asset, keepOnLoad, active = true;
         [NonSerialized] internal int placeholderDepth = -1;
+        [NonSerialized] bool scriptOnDemand;   // a placeholder takes one game script on demand: code trying one script, then another, finds the first
 
         public GameObject() : this("New Game Object", false) { }
         public GameObject(string name) : this(name, false) { }
@@ -92,7 +93,11 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = Existing(type);
-            return c == null && placeholderDepth >= 0 ? Placeholders.AddMissing(this, type) : c;
+            if (c != null || placeholderDepth < 0) return c;
+            if (Scripts.IsGameType(type) && scriptOnDemand) return null;
+            c = Placeholders.AddMissing(this, type);
+            scriptOnDemand |= c != null && Scripts.IsGameType(type);
+            return c;
         }
         internal Component Existing(Type type)
         {
@@ -100,7 +105,11 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+        public T GetComponentInChildren<T>()
+        {
+            T c = GetComponentsInChildren<T>().FirstOrDefault();
+            return c == null && placeholderDepth >= 0 ? GetComponent<T>() : c;   // a placeholder's own, as GetComponent adds it
+        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -227,7 +236,12 @@ namespace UnityEngine
         public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index)
+        {
+            // On a placeholder a missing index makes the blank children, as Find does for a missing path.
+            while (index >= children.Count && go.placeholderDepth >= 0) Placeholders.Make(go.name + " (" + children.Count + ")", this, go.placeholderDepth + 1);
+            return children[index];
+        }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTr) if (t == p) return true; return false; }
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)

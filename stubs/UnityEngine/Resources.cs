@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -279,7 +280,7 @@ namespace UnityEngine
             foreach (FieldInfo f in Reflect.Fields(type, true))
             {
                 object v = f.GetValue(target);
-                if (v == null && !(f.FieldType == typeof(GameObject) && SetByScript(f)))
+                if (v == null)
                 {
                     object made = Make(f.FieldType, f.Name, owner, depth, nesting);
                     if (made != null) f.SetValue(target, made);
@@ -289,27 +290,13 @@ namespace UnityEngine
             }
         }
 
-        static bool NamedAfter(string type, string field)
+        /// <summary>A field typed as a game base class holds the one game subclass whose name has each word of the field's name (_itemTblView: PRItemsTblView).</summary>
+        static Type Subclass(Type t, string name)
         {
-            int prefix = type.Length - field.Length;
-            return prefix > 0 && string.Equals(type.Substring(prefix), field, StringComparison.OrdinalIgnoreCase) && type.Take(prefix).All(char.IsUpper);
-        }
-
-        // A GameObject field the script sets itself to an object (stfld not after ldnull) is left unassigned in its prefab.
-        static bool SetByScript(FieldInfo f)
-        {
-            byte[] token = BitConverter.GetBytes(f.MetadataToken);
-            var types = new List<Type> { f.DeclaringType };
-            types.AddRange(f.DeclaringType.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic));
-            foreach (Type t in types)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    byte[] il = m.GetMethodBody()?.GetILAsByteArray();
-                    if (il == null) continue;
-                    for (int i = 0; i + 4 < il.Length; i++)
-                        if (il[i] == 0x7D && (i == 0 || il[i - 1] != 0x14) && il[i + 1] == token[0] && il[i + 2] == token[1] && il[i + 3] == token[2] && il[i + 4] == token[3]) return true;
-                }
-            return false;
+            if (!Scripts.IsGameType(t)) return null;
+            string[] words = Regex.Split(name.TrimStart('_'), "(?<=[a-z0-9])(?=[A-Z])");
+            Type[] found = Scripts.All.Where(s => s != t && t.IsAssignableFrom(s) && words.All(w => s.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0)).ToArray();
+            return found.Length == 1 ? found[0] : null;
         }
 
         static Type ElementType(Type t) { return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0]; }
@@ -332,10 +319,8 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(t))
             {
-                Type ct = Concrete(t);
+                Type ct = Concrete(Subclass(t, name) ?? t);
                 if (ct == null || depth >= MaxDepth) return null;
-                // the game's subclass of the field's type named after the field behind a capitals prefix (_stoneTblView: PRStoneTblView), if any
-                ct = Scripts.All.FirstOrDefault(s => s != t && t.IsAssignableFrom(s) && NamedAfter(s.Name, name.TrimStart('_'))) ?? ct;
                 return AddMissing(Make(name, owner.tr, depth + 1), ct);
             }
             if (typeof(Object).IsAssignableFrom(t)) return null;
