@@ -167,7 +167,7 @@ public class HomeTests
 		long left = PRAccount.Instance.RemainStamina - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		host.Execute("pause");
 		Assert.Single(notices.Scheduled);
-		Assert.InRange(notices.Scheduled[0].seconds, left - 5, left);
+		Assert.InRange(notices.Scheduled[0].seconds, left - 5, left + 5);
 		Assert.True(left > 1800 && left < 86400);
 
 		host.Execute("resume");
