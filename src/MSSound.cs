@@ -93,7 +93,7 @@ public class MSSound : MonoBehaviour
     void srcPlayElse()
     {
         float audioTime = src.time;
-        var ticksTime = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerMillisecond;
+        var ticksTime = (long)(Time.realtimeSinceStartup * 1000);
         if (referenceTime < 0)
         {
             // The anchor is set only once audio has actually advanced; a time of 0 keeps waiting.

@@ -170,7 +170,7 @@ public class PRMissionViewComponent : dLayout {
 				else if(reward.Type == PRGift.Type.PET) {
 					imgRewardBack.enabled = false;
 
-					PRPet pet = PRDeck.Instance.GetMyPet(mission.Reward.GiftUID);
+					PRPet pet = PRDeck.Instance.GetConstPet(mission.Reward.GiftUID);
 					GameObject petObj = pet.GetThumbnail();
 					petObj.transform.SetParent(view.transform);
 				}

@@ -82,6 +82,15 @@ namespace Player
 					GameObject.Find("Main Camera").AddComponent<CurvedWorld_GlobalController>();
 					MSGameScript game = EngineHost.CreatePlaceholder("MSGameScript").AddComponent<MSGameScript>();
 					AddActionManager(game, "InputAction");
+					// The music clock, the rail's intro that starts the song, and the HUD: life (its end at 0), combo digits, score gauge, judge pop-ups.
+					EngineHost.CreatePlaceholder("MSSound").AddComponent<MSSound>();
+					EngineHost.CreatePlaceholder("PRGameReadyAni").AddComponent<PRGameReadyAni>();
+					Transform hud = EngineHost.CreatePlaceholder("CanvasFront").transform;
+					hud.Find("LifePanel/Life G/Life");
+					hud.Find("LifePanel").gameObject.AddComponent<MSGameLifeAni>();
+					hud.Find("ComboPanel").gameObject.AddComponent<MSGameComboAni>();
+					hud.Find("ScorePanel").gameObject.AddComponent<MSGameScoreAni>();
+					hud.Find("JudgePanel").gameObject.AddComponent<PRGameJudgeAni>();
 					break;
 			}
 		}

@@ -82,6 +82,7 @@ namespace UnityEngine
     {
         public static float deltaTime { get { return EngineHost.FrameTime; } }
         public static float time { get { return (float)EngineHost.now; } }
+        public static float realtimeSinceStartup { get { return (float)EngineHost.now; } }
         public static int frameCount { get { return EngineHost.frame; } }
     }
 
