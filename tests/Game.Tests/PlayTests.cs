@@ -110,4 +110,136 @@ public class PlayTests
 		Assert.False(PRApplication.IsResultView);
 		Assert.NotNull(PRUI.Instance.GetView("PRShowView"));
 	}
+
+	[Fact]
+	public void EveryMissCostsALifeAndLifeZeroEndsInAFail()
+	{
+		PlayerHost host = Play();
+		MSStoreData data = PRCatalog.Instance.GameData;
+		float life = data.Life;
+		WaitFor(host, () => data.CountMiss > 0);
+		Assert.Equal(life - 1, data.Life);
+		Assert.Equal(0, data.CntCombo);
+		WaitFor(host, () => Object.FindObjectOfType<PRResultScoreView>() != null);
+
+		Assert.Equal(0f, data.Life);
+		Assert.Equal((int)life, data.CountMiss);
+		JObject result = (JObject)_game.Requests("endgame").Single()["result"];
+		Assert.False((bool)result["clear"]);
+		Assert.Equal(0, (int)User["scores"]["PTR001"]["score"]);
+		PRResultScoreView view = Object.FindObjectOfType<PRResultScoreView>();
+		Assert.Equal("0", GameFixture.Digits(view._numKarats));
+		Assert.Equal(life.ToString(), GameFixture.Digits(view._numMiss));
+		// A fail goes back to the playlist instead of the missions.
+		GameFixture.Tap(host, view, "btnNextTouch");
+		host.Execute("wait 3");
+		GameFixture.Tap(host, view, "btnNextTouch");
+		host.Execute("wait 1");
+		Assert.Null(Object.FindObjectOfType<PRResultMissionView>());
+		Assert.NotNull(PRUI.Instance.GetView("PRShowView"));
+	}
+
+	[Fact]
+	public void ASkillThatRollsBoostsTheNextHitsAndCountsAsTheLeaders()
+	{
+		PlayerHost host = Play();
+		MSStoreData data = PRCatalog.Instance.GameData;
+		PlayChart(host, "PTR001");
+
+		// The leader's (card 1_1_2) skill 1: ten hits at 1.5 times the score; its hits land under boost_1.5.
+		Assert.True(data.SkillActiveCount > 0);
+		JudgeCount boosted = data.JudgeCntList.Single(j => j.name == "boost_1.5");
+		Assert.True(boosted.perfectCnt.Sum() > 0);
+		WaitFor(host, () => _game.Requests("endgame").Length > 0);
+		JObject result = (JObject)_game.Requests("endgame")[0]["result"];
+		Assert.Equal(boosted.perfectCnt.Sum(), result["note_cnt"]["boost_1.5"].Values().Sum(j => (int)j["PERFECT"]));
+		Assert.Equal(data.SkillActiveCount, (int)result["skill"]["cnt"]);
+	}
+
+	[Fact]
+	public void PauseStopsTheMusicClockResumeGoesOnAndExitEndsAFail()
+	{
+		PlayerHost host = Play();
+		MSGameScript game = MSGameScript.Instance;
+		WaitFor(host, () => game.duration > 1);
+		host.Execute("touch 360 1200 Began");
+		Assert.Equal(MSSound.SoundStatus.PAUSE, game.curSoundStatus);
+		Assert.True(game.pauseDialog.activeSelf);
+		float paused = game.duration;
+		host.Execute("wait 2");
+		Assert.Equal(paused, game.duration);
+
+		GameFixture.Tap(host, game, "onResume");
+		host.Execute("wait 1");
+		Assert.True(game.duration > paused + 0.5f);
+		host.Execute("touch 360 1200 Began");
+		GameFixture.Tap(host, game, "onExit");
+		WaitFor(host, () => _game.Requests("endgame").Length > 0);
+		Assert.False((bool)_game.Requests("endgame")[0]["result"]["clear"]);
+	}
+
+	[Fact]
+	public void TheServerRefusesShortStaminaAndAnUnknownGame()
+	{
+		PlayerHost host = _game.Home(Server.ReturningUserId);
+		User["stamina"] = 4;
+		Assert.Equal(0, Start(host, "PTR001"));   // refused: the client's dialog, and no start
+		PRDefaultDialog dialog = Object.FindObjectOfType<PRDefaultDialog>();
+		Assert.Equal("スタミナが足りません。", dialog._txtDesc.text);
+		Assert.Equal("PRUIScene", EngineHost.LoadedScene);
+		Assert.Equal(4, (int)User["stamina"]);
+		host.Execute("click \"" + GameFixture.PathOf(dialog.btnOk.gameObject) + "\"");
+
+		User["stamina"] = 5;
+		Assert.Equal(1, Start(host, "PTR001"));
+		MSStoreData other = new MSStoreData(PRCatalog.Instance.GetTrack("PTR001")) { Unit = PRDeck.Instance.GetUnit(0), PlayUID = "game0" };
+		PRCatalog.Instance.ResultGame(other, (status, json, cards) => { });
+		host.Execute("wait 0.1");
+		Assert.Equal("ゲーム情報が見つかりません。", Object.FindObjectOfType<PRDefaultDialog>()._txtDesc.text);
+		Assert.Null(User["scores"]);
+		Assert.NotNull(User["game"]);
+	}
+
+	[Fact]
+	public void EnoughExpShowsTheLevelUpPopupWithTheNextRanksFigures()
+	{
+		PlayerHost host = Play();
+		User["exp"] = 3599;   // one short of rank 9
+		WaitFor(host, () => Object.FindObjectOfType<PRResultScoreView>() != null);
+
+		Assert.Equal(9, (int)User["level"]);
+		PRResultScoreView view = Object.FindObjectOfType<PRResultScoreView>();
+		GameFixture.Tap(host, view, "btnNextTouch");
+		PRResultLevelupPopup popup = Object.FindObjectOfType<PRResultLevelupPopup>();
+		Assert.Equal("29", popup.viewBottom.transform.FindChild("txtStaminaAfter").GetComponent<UnityEngine.UI.Text>().text);
+		GameFixture.Tap(host, popup, "btnOkTouch");
+		host.Execute("wait 3");
+		Assert.Null(Object.FindObjectOfType<PRResultLevelupPopup>());
+		Assert.True(view._viewReward.activeSelf);
+	}
+
+	[Fact]
+	public void ClearedMissionsMoveTheSongToItsNextStage()
+	{
+		PlayerHost host = Play();
+		JObject missions = (JObject)User["missions"]["PTR001"];
+		missions["PTR001_S2_M2"] = new JObject { ["reward"] = true, ["stack"] = 0 };
+		missions["PTR001_S2_M3"]["stack"] = 99;
+		missions["PTR001_S2_M4"]["stack"] = 2999;
+		int gifts = ((JObject)User["gifts"]).Count;
+		PlayChart(host, "PTR001");
+		WaitFor(host, () => Object.FindObjectOfType<PRResultScoreView>() != null);
+
+		PRResultScoreView view = Object.FindObjectOfType<PRResultScoreView>();
+		Assert.Equal(new[] { "PTR001_S2_M3", "PTR001_S2_M4" }, Object.FindObjectOfType<PRResultLayout>().ResultObject.arrMissionSuccess);
+		Assert.Equal(gifts + 2, ((JObject)User["gifts"]).Count);
+		Assert.Equal(2, PRCatalog.Instance.GetTrack("PTR001").CurMission);
+		GameFixture.Tap(host, view, "btnNextTouch");
+		host.Execute("wait 3");
+		GameFixture.Tap(host, view, "btnNextTouch");
+		WaitFor(host, () => Object.FindObjectOfType<PRResultMissionView>() != null);
+		host.Execute("wait 5");
+		// The board of the next stage holds S3's PET reward, drawn from the const pet.
+		Assert.NotNull(Object.FindObjectOfType<PRResultMissionView>()._missionView.GetComponentsInChildren<PRPetThumbnail>().FirstOrDefault());
+	}
 }
