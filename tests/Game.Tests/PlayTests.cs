@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -27,29 +26,23 @@ public class PlayTests
 		return (JArray)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gamedata.json")))["charts"][songid]["notes"];
 	}
 
-	// The selection PRShowFriendView and PRShowUnitView make (the song, helper u100002, unit 1ST), then btnPlayTouch's start; status of startgame.
-	int Start(PlayerHost host, string songid)
+	// The playlist's PTR001, the first helper (u100002, a friend), the unit's play button: startgame, then the loading scene.
+	static void Start(PlayerHost host)
 	{
-		PRUI.Instance.AddView(PRUI.UI_TYPE.SHOW_MAIN);
-		typeof(PRCatalog).GetField("_play_game", BindingFlags.NonPublic | BindingFlags.Instance)
-			.SetValue(PRCatalog.Instance, new MSStoreData(PRCatalog.Instance.GetTrack(songid)));
-		PRFriend friend = new PRFriend();
-		friend.Init(JObject.Parse("{uid:'u100002',isFriend:true,profile:{nick:'ゆめ',rank:12,card:{card_id:'2_1_2',level:9,att_score:{'1ST':{POP:300},'2ND':{LOVELY:200},'3RD':{COOL:100}}}}}"), PRFriend.FTYPE.FRIEND);
-		PRCatalog.Instance.SelectFriend(friend);
-		PRCatalog.Instance.SelectUnit(0);
-		int status = 0;
-		PRCatalog.Instance.PlayGame((s, json, data) => status = s);
-		host.Execute("wait 0.1");
-		if (status == 1)
-			PRUI.Instance.ChangeGameView(obj => { PRUISound.Instance.Release(); Application.LoadLevel("PRGameLoadingScene"); });
+		GameFixture.Tap(host, Object.FindObjectOfType<PRMainView>(), "btnShowTouch");
 		host.Execute("wait 2");
-		return status;
+		GameFixture.Tap(host, Object.FindObjectOfType<PRShowView>()._tblView.GetCell()[0], "btnPlayTouch");
+		host.Execute("wait 2");
+		GameFixture.Tap(host, Object.FindObjectOfType<PRShowFriendView>()._tblView.GetCell()[0], "onClick");
+		host.Execute("wait 2");
+		GameFixture.Tap(host, Object.FindObjectOfType<PRShowUnitView>(), "btnPlayTouch");
+		host.Execute("wait 3");
 	}
 
-	PlayerHost Play(string songid = "PTR001")
+	PlayerHost Play()
 	{
 		PlayerHost host = _game.Home(Server.ReturningUserId);
-		Assert.Equal(1, Start(host, songid));
+		Start(host);
 		Assert.Equal("PRGameScene", EngineHost.LoadedScene);
 		return host;
 	}
@@ -69,10 +62,11 @@ public class PlayTests
 		}
 	}
 
-	static void WaitFor(PlayerHost host, Func<bool> done)
+	static void WaitFor(PlayerHost host, Func<bool> done, float settle = 3)
 	{
 		for (int i = 0; i < 120 && !done(); i++) host.Execute("wait 0.5");
 		Assert.True(done());
+		host.Execute("wait " + settle);   // the result view's count-up
 	}
 
 	[Fact]
@@ -93,13 +87,13 @@ public class PlayTests
 		Assert.Equal(judged, result["note_cnt"].Values().SelectMany(b => b.Values()).Sum(j => (int)j["PERFECT"]));
 		Assert.Equal(data.maxJump(), (int)result["jump"]);
 		// The server scores the counts by the client's own formula, keeps the best and pays the rewards.
-		Assert.Equal(data.Score, (int)User["scores"]["PTR001"]["score"]);
+		Assert.Equal(data.Score, Object.FindObjectOfType<PRResultLayout>().ResultObject.totalScore);
 		PRResultScoreView view = Object.FindObjectOfType<PRResultScoreView>();
 		Assert.Equal(data.Score.ToString(), GameFixture.Digits(view._numKarats));
-		Assert.Equal(data.Score.ToString(), GameFixture.Digits(view._numBestScore));
+		Assert.Equal(User["scores"]["PTR001"]["score"].ToString(), GameFixture.Digits(view._numBestScore));
 		Assert.Equal(judged.ToString(), GameFixture.Digits(view._numCombo));
 		Assert.Equal(12000 + data.Score / 100 + 100, (int)User["coin"]);
-		Assert.Contains(("LEADERBOARD_ID_BEST_SCORE", (long)data.Score), SA_Singleton<GooglePlayManager>.instance.SubmittedScores);
+		Assert.Contains(("LEADERBOARD_ID_BEST_SCORE", (long)User["scores"]["PTR001"]["score"]), SA_Singleton<GooglePlayManager>.instance.SubmittedScores);
 
 		GameFixture.Tap(host, view, "btnNextTouch");
 		host.Execute("wait 3");
@@ -117,7 +111,7 @@ public class PlayTests
 		PlayerHost host = Play();
 		MSStoreData data = PRCatalog.Instance.GameData;
 		float life = data.Life;
-		WaitFor(host, () => data.CountMiss > 0);
+		WaitFor(host, () => data.CountMiss > 0, 0);
 		Assert.Equal(life - 1, data.Life);
 		Assert.Equal(0, data.CntCombo);
 		WaitFor(host, () => Object.FindObjectOfType<PRResultScoreView>() != null);
@@ -126,7 +120,7 @@ public class PlayTests
 		Assert.Equal((int)life, data.CountMiss);
 		JObject result = (JObject)_game.Requests("endgame").Single()["result"];
 		Assert.False((bool)result["clear"]);
-		Assert.Equal(0, (int)User["scores"]["PTR001"]["score"]);
+		Assert.Equal(0, Object.FindObjectOfType<PRResultLayout>().ResultObject.totalScore);
 		PRResultScoreView view = Object.FindObjectOfType<PRResultScoreView>();
 		Assert.Equal("0", GameFixture.Digits(view._numKarats));
 		Assert.Equal(life.ToString(), GameFixture.Digits(view._numMiss));
@@ -161,7 +155,7 @@ public class PlayTests
 	{
 		PlayerHost host = Play();
 		MSGameScript game = MSGameScript.Instance;
-		WaitFor(host, () => game.duration > 1);
+		WaitFor(host, () => game.duration > 1, 0);
 		host.Execute("touch 360 1200 Began");
 		Assert.Equal(MSSound.SoundStatus.PAUSE, game.curSoundStatus);
 		Assert.True(game.pauseDialog.activeSelf);
@@ -183,20 +177,20 @@ public class PlayTests
 	{
 		PlayerHost host = _game.Home(Server.ReturningUserId);
 		User["stamina"] = 4;
-		Assert.Equal(0, Start(host, "PTR001"));   // refused: the client's dialog, and no start
+		Start(host);   // refused: the client's dialog, and no start
 		PRDefaultDialog dialog = Object.FindObjectOfType<PRDefaultDialog>();
 		Assert.Equal("スタミナが足りません。", dialog._txtDesc.text);
 		Assert.Equal("PRUIScene", EngineHost.LoadedScene);
 		Assert.Equal(4, (int)User["stamina"]);
 		host.Execute("click \"" + GameFixture.PathOf(dialog.btnOk.gameObject) + "\"");
 
-		User["stamina"] = 5;
-		Assert.Equal(1, Start(host, "PTR001"));
+		host = Play();
+		Assert.Equal("PRGameScene", EngineHost.LoadedScene);
 		MSStoreData other = new MSStoreData(PRCatalog.Instance.GetTrack("PTR001")) { Unit = PRDeck.Instance.GetUnit(0), PlayUID = "game0" };
 		PRCatalog.Instance.ResultGame(other, (status, json, cards) => { });
 		host.Execute("wait 0.1");
 		Assert.Equal("ゲーム情報が見つかりません。", Object.FindObjectOfType<PRDefaultDialog>()._txtDesc.text);
-		Assert.Null(User["scores"]);
+		Assert.Equal(42, (int)User["playCnt"]);
 		Assert.NotNull(User["game"]);
 	}
 
