@@ -39,9 +39,13 @@ public class PlayTests
 		host.Execute("wait 3");
 	}
 
+	int _stamina, _coin;   // the user's before the song
+
 	PlayerHost Play()
 	{
 		PlayerHost host = _game.Home(Server.ReturningUserId);
+		_stamina = (int)User["stamina"];
+		_coin = (int)User["coin"];
 		Start(host);
 		Assert.Equal("PRGameScene", EngineHost.LoadedScene);
 		return host;
@@ -73,7 +77,7 @@ public class PlayTests
 	public void APlayedSongPostsEndgameAndTheResultShowsTheServersFigures()
 	{
 		PlayerHost host = Play();
-		Assert.Equal(28 - 5, (int)User["stamina"]);   // rank 8's full stamina less the song's
+		Assert.Equal(_stamina - 5, (int)User["stamina"]);
 		MSStoreData data = PRCatalog.Instance.GameData;
 		PlayChart(host, "PTR001");
 		JArray chart = Chart("PTR001");
@@ -92,7 +96,7 @@ public class PlayTests
 		Assert.Equal(data.Score.ToString(), GameFixture.Digits(view._numKarats));
 		Assert.Equal(User["scores"]["PTR001"]["score"].ToString(), GameFixture.Digits(view._numBestScore));
 		Assert.Equal(judged.ToString(), GameFixture.Digits(view._numCombo));
-		Assert.Equal(12000 + data.Score / 100 + 100, (int)User["coin"]);
+		Assert.Equal(_coin + data.Score / 100 + 100, (int)User["coin"]);
 		Assert.Contains(("LEADERBOARD_ID_BEST_SCORE", (long)User["scores"]["PTR001"]["score"]), SA_Singleton<GooglePlayManager>.instance.SubmittedScores);
 
 		GameFixture.Tap(host, view, "btnNextTouch");
@@ -185,12 +189,13 @@ public class PlayTests
 		host.Execute("click \"" + GameFixture.PathOf(dialog.btnOk.gameObject) + "\"");
 
 		host = Play();
+		int plays = (int)User["playCnt"];
 		Assert.Equal("PRGameScene", EngineHost.LoadedScene);
 		MSStoreData other = new MSStoreData(PRCatalog.Instance.GetTrack("PTR001")) { Unit = PRDeck.Instance.GetUnit(0), PlayUID = "game0" };
 		PRCatalog.Instance.ResultGame(other, (status, json, cards) => { });
 		host.Execute("wait 0.1");
 		Assert.Equal("ゲーム情報が見つかりません。", Object.FindObjectOfType<PRDefaultDialog>()._txtDesc.text);
-		Assert.Equal(42, (int)User["playCnt"]);
+		Assert.Equal(plays, (int)User["playCnt"]);
 		Assert.NotNull(User["game"]);
 	}
 
