@@ -241,4 +241,25 @@ public class PlayTests
 		// The board of the next stage holds S3's PET reward, drawn from the const pet.
 		Assert.NotNull(Object.FindObjectOfType<PRResultMissionView>()._missionView.GetComponentsInChildren<PRPetThumbnail>().FirstOrDefault());
 	}
+
+	[Fact]
+	public void AClearWithANewHelperOffersTheInviteBeforeTheScore()
+	{
+		PlayerHost host = _game.Start(Server.ReturningUserId);
+		User["friends"] = new JArray();
+		GameFixture.TapStart(host);
+		Start(host);
+		string helper = PRCatalog.Instance.GameData.Friend.UserID;
+		PlayChart(host, "PTR001");
+		WaitFor(host, () => Object.FindObjectOfType<PRResultFriendView>() != null);
+
+		PRResultFriendView view = Object.FindObjectOfType<PRResultFriendView>();
+		Assert.Equal(helper, PRCatalog.Instance.GameData.Friend.UserID);   // friend_recommend refilled it
+		GameFixture.Tap(host, view, "btnTouch", "true");
+		host.Execute("wait 1");
+		Assert.Equal(helper, (string)_game.Requests("invite").Single()["friendid"]);
+		GameFixture.Tap(host, view, "btnTouch", "false");
+		host.Execute("wait 1");
+		Assert.NotNull(Object.FindObjectOfType<PRResultScoreView>());
+	}
 }
