@@ -152,6 +152,7 @@ namespace UnityEngine
         internal static Component Add(GameObject go, Type type)
         {
             if (!Object.Alive(go)) { Debug.LogError("AddComponent on a destroyed GameObject"); return null; }
+            if (type == typeof(RectTransform)) return go.transform;   // every transform is a RectTransform: Unity swaps the Transform for it
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || typeof(Transform).IsAssignableFrom(type))
             {
                 Debug.LogError("AddComponent: cannot add " + type.Name + " to " + go.name);
