@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
@@ -31,6 +33,15 @@ public class TutorialTests
 		PlayerHost host = _game.Home(null);
 		host.Execute("wait 12");
 		Touch(host, 10);
+		return host;
+	}
+
+	PlayerHost Named()
+	{
+		PlayerHost host = ToNickname();
+		host.Execute("type /PRTutorialScene/Nickname/InputField Mika");
+		host.Execute("click /PRTutorialScene/Nickname/btnOk");
+		host.Execute("wait 2");
 		return host;
 	}
 
@@ -80,5 +91,65 @@ public class TutorialTests
 		Assert.Equal("CONNECT_FAIL|2", Object.FindObjectOfType<PRDefaultDialog>().Type);
 		Assert.Equal(1, (int)_game.Server.User(uid)["tutorial"]);
 		Assert.Empty((JObject)_game.Server.User(uid)["gifts"]);
+	}
+
+	// After the nickname: the song list, a helper and the unit, the song played and back to the tutorial scene.
+	[Fact]
+	public void TheGuidedSongPostsItsStepsAndReturnsToTheTutorial()
+	{
+		PlayerHost host = Named();
+		string uid = PRAccount.Instance.UserID, m = "/Canvas/PRCanvas/PRMainBackLayout(Clone)/mainContent";
+		foreach (string line in new[] { $"tap \"{m}/PRMainView\" btnShowTouch", "wait 2", $"tap \"{m}/PRShowView/_tblView/content/content item at (0)\" btnPlayTouch",
+			"wait 2", $"tap \"{m}/PRShowFriendView/_tblView/content/content item at (0)\" onClick", "wait 2", $"tap \"{m}/PRShowUnitView\" btnPlayTouch", "wait 60" })
+			Assert.Equal("", host.Execute(line));
+		Assert.Equal(new[] { 2, 100, 3, 4 }, _game.Requests("tutorial").Select(r => (int)r["step"]));
+		Assert.Equal("PRTutorialScene", EngineHost.LoadedScene);
+		Assert.Equal(4, (int)_game.Server.User(uid)["tutorial"]);
+		Assert.Contains("PTR001", _game.Server.User(uid)["cleared"].Select(id => (string)id));
+		Assert.Equal(25, PRTutorialScene.Instance.tutorial_step);
+	}
+
+	// The deco step: PRDeck's deco posts step 5 and the server decos the leader with five LOVELY stones to its max level.
+	[Fact]
+	public void TheDecoStepChangesTheCardOnTheServer()
+	{
+		PlayerHost host = ToNickname();
+		JObject user = _game.Server.User(PRAccount.Instance.UserID);
+		user["tutorial"] = 4;
+		int coin = (int)user["coin"];
+		PRDeck.Instance.DecoCard(new Dictionary<PR.Stone, int> { { PR.Stone.LOVELY_SMALL, 5 } }, "c1", (status, json, card) => { });
+		host.Execute("wait 1");
+		Assert.Equal(5, (int)_game.Requests("tutorial").Last()["step"]);
+		Assert.Equal(5, (int)user["cards"]["c1"]["level"]);
+		Assert.Equal(0, (int)user["stones"]["LOVELY"]["SMALL"]);
+		Assert.Equal(coin - 50, (int)user["coin"]);
+		Assert.Equal(5, PRDeck.Instance.GetMyCard("c1").Level);
+		Assert.Equal(5, (int)user["tutorial"]);
+	}
+
+	// The end: step 12 after the evolve, the gems in the gift box, the home screen; the next login goes straight there.
+	[Fact]
+	public void StepTwelveEndsTheTutorialAndTheNextLoginReachesHome()
+	{
+		PlayerHost host = Named();
+		string uid = PRAccount.Instance.UserID;
+		JObject user = _game.Server.User(uid);
+		user["tutorial"] = 10;
+		host.Execute("tap \"/Canvas/PRCanvas/PRMainBackLayout(Clone)\" btnBottomTouch 1");   // the card screen, where the evolve ends
+		host.Execute("wait 1");
+		PRTutorialScene.Instance.StartAnimation("tutorial_end");
+		host.Execute("wait 3");
+		Assert.Equal(-1, (int)user["tutorial"]);
+		Assert.Contains(((JObject)user["gifts"]).Properties(), g => (string)g.Value["reward"]["type"] == "GEM" && (int)g.Value["reward"]["amount"] == 5);
+		Assert.Equal("PRUIScene", EngineHost.LoadedScene);
+		Assert.NotNull(Object.FindObjectOfType<PRMainView>());
+
+		host = new PlayerHost();
+		host.Boot();
+		host.Execute("wait 1");
+		GameFixture.TapStart(host);
+		Assert.Equal("PRUIScene", EngineHost.LoadedScene);
+		Assert.NotNull(Object.FindObjectOfType<PRMainView>());
+		Assert.Equal(-1, PRAccount.Instance.TutorialStep);
 	}
 }
