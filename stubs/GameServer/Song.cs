@@ -51,7 +51,7 @@ namespace GameServer
                 JToken best = user["scores"][songid];
                 list[(i + 1).ToString()] = new JObject
                 {
-                    ["userid"] = user["userid"], ["score"] = best["score"], ["jump"] = best["jump"], ["profile"] = HelperProfile(user)
+                    ["userid"] = user["userid"], ["score"] = best["score"], ["jump"] = best["jump"], ["profile"] = Profile(user)
                 };
                 if (user == call.User)
                     myrank[(i + 1).ToString()] = new JObject { ["percentage"] = (i + 1) * 100 / ranked.Count, ["score"] = best["score"], ["jump"] = best["jump"] };
@@ -83,8 +83,8 @@ namespace GameServer
             JObject list = new JObject();
             foreach (JObject user in friends.Select(id => FindUser((string)id)).Where(user => user != null).Concat(others))
             {
-                JObject profile = HelperProfile(user);
-                if (profile["card"].Type == JTokenType.Null) continue;
+                JObject profile = Profile(user);
+                if (profile["card"] == null) continue;
                 JObject helper = new JObject { ["isFriend"] = friends.Any(id => (string)id == (string)user["userid"]), ["profile"] = profile };
                 JToken best = user["scores"]?[songid];
                 if (best != null)
@@ -95,33 +95,6 @@ namespace GameServer
                 list[(string)user["userid"]] = helper;
             }
             call.Result["friendlist"] = list;
-        }
-
-        /// <summary>Another player as PRFriend reads it: nick, rank, dates, the collection and the main unit's leader card.</summary>
-        JObject HelperProfile(JObject user)
-        {
-            JObject collections = new JObject();
-            for (int grade = 1; grade <= 7; grade++)
-                collections[grade.ToString()] = user["collection"].Count(id => (int?)Info["cardinfo"][(string)id]?["grade"] == grade);
-            string uid = (string)user["units"][(string)user["mainUnit"]]["cards"][0];
-            JToken card = uid != null ? user["cards"][uid] : null;
-            JObject main = null;
-            if (card != null)
-            {
-                JObject block = CardBlock(card);
-                JToken pet = card["pet"].Type == JTokenType.String ? user["pets"][(string)card["pet"]] : null;
-                main = new JObject
-                {
-                    ["card_id"] = card["cardid"], ["level"] = card["level"], ["pet_id"] = pet?["petid"],
-                    ["attribute"] = block["attribute"], ["last_attribute"] = block["last_attribute"]
-                };
-            }
-            return new JObject
-            {
-                ["nick"] = user["nick"], ["comment"] = user["comment"], ["playCnt"] = user["playCnt"], ["rank"] = user["level"],
-                ["lastPlayTS"] = user["lastPlayTS"], ["lastPlayDate"] = Date((long)user["lastPlayTS"]),
-                ["collections"] = collections, ["card"] = main
-            };
         }
     }
 }
