@@ -137,6 +137,9 @@ public class PRScriptLayout : MonoBehaviour
             if (data.TryGetValue("event", out token))
             {
                 string _event = token.Value<string>();
+                // Blocks touch advancing until EventFinished clears the flag, whatever the event
+                // did or if its name matched no branch; set first, so an event that finishes at once keeps it clear.
+                isEvent = true;
                 dLog.Debug("Call Event : " + _event);
                 if (_event == "custom_broken_rainbow")
                 {
@@ -281,10 +284,6 @@ public class PRScriptLayout : MonoBehaviour
                     MSGameScript.Instance.RunScript(_event);
 
                 }
-
-                // Blocks touch advancing until EventFinished clears the flag, whatever the event
-                // did or if its name matched no branch.
-                isEvent = true;
             }
 
             // A line may hold both an event and text, as "rinne_start" does with empty text; the

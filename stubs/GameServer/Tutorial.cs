@@ -51,6 +51,8 @@ namespace GameServer
                     // The client sends no result in the tutorial: the guided song counts as a clear with no judged notes.
                     JObject result = new JObject { ["clear"] = true, ["jump"] = 0, ["combo"] = 0,
                         ["skill"] = new JObject { ["cnt"] = 0 }, ["note_cnt"] = new JObject() };
+                    // "EXPを集めてランクアップ！": the first guided song's exp (a clear's, as EndGame counts it) ends the user's rank.
+                    if (step == 4) user["exp"] = Math.Max((int)user["exp"], (int)Info["userstat"]["exptable"][(string)user["level"]] - (int)Info["musicinfo"][song]["stamina"] * 10);
                     Inner(call, "endgame", EndGame, new JObject { ["gameuid"] = game?["gameuid"], ["result"] = result });
                     break;
                 case 5:

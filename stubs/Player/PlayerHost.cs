@@ -50,6 +50,7 @@ namespace Player
 			EngineHost.Reset();
 			EngineHost.GameAssemblies = new List<Assembly> { typeof(PRSplashScene).Assembly };
 			EngineHost.SceneBuilder = BuildScene;
+			EngineHost.PrefabBuilder = BuildPrefab;
 			EngineHost.LoadScene("PRSplashScene");
 		}
 
@@ -74,6 +75,9 @@ namespace Player
 					PRTutorialScene tutorial = EngineHost.CreatePlaceholder("PRTutorialScene").AddComponent<PRTutorialScene>();
 					PRCanvas tutorialCanvas = AddCanvas();
 					AddActionManager(tutorialCanvas, "InputAction", tutorial.Dialog.GetComponent<PRScriptLayout>(), "TouchBegin");
+					// The dialog is the scene's "Script" object, with the black "Hide" cover that a resume after the in-song tutorial shows.
+					tutorial.Dialog.name = "Script";
+					tutorial.Dialog.transform.Find("Hide");
 					// The nickname form: its OK button hands the input's text object to EnterNickname.
 					InputField nick = tutorial.Nickname.transform.Find("InputField").gameObject.AddComponent<InputField>();
 					nick.textComponent = nick.transform.Find("Text").gameObject.AddComponent<Text>();
@@ -97,6 +101,38 @@ namespace Player
 					hud.Find("ComboPanel").gameObject.AddComponent<MSGameComboAni>();
 					hud.Find("ScorePanel").gameObject.AddComponent<MSGameScoreAni>();
 					hud.Find("JudgePanel").gameObject.AddComponent<PRGameJudgeAni>();
+					break;
+			}
+		}
+
+		// The prefab table: the inspector values of the prefabs whose code needs them and that nothing else sets.
+		public static void BuildPrefab(string path, GameObject prefab)
+		{
+			switch (path)
+			{
+				case "Tutorial/Script":
+					// The in-song dialog: MSGameScript.NextScript plays its first line itself, and its own touches go to its TouchBegin.
+					PRScriptLayout script = prefab.GetComponent<PRScriptLayout>();
+					script.PlayOnAwake = false;
+					dActionManager manager = prefab.AddComponent<dActionManager>();
+					manager.InputAction = new global::Delegate();
+					manager.InputAction.events.Add(new DelegateMessage(script, "TouchBegin"));
+					break;
+				case "Prefab/PRCardDecoView":
+					// The deco view's stone table, by the names the tutorial finds it and its first row under.
+					Transform stones = prefab.transform.Find("_statTable");
+					stones.name = "PRCardDecoTableView";
+					stones.GetComponent<ScrollRect>().content.name = "Content";
+					break;
+				case "Prefab/PRCardPetInfoView":
+					// The card info's exp bar is a filled image: its fill tween's end runs the deco result's next steps.
+					prefab.transform.Find("_panCard/Pan_Exp/Prs").GetComponent<Image>().type = Image.Type.Filled;
+					break;
+				case "Prefab/PRResultScoreView":
+					// The score view: its exp bar is a filled image (the fill tween's end runs the last steps the tutorial waits for),
+					prefab.transform.Find("_prgExp").GetComponent<Image>().type = Image.Type.Filled;
+					// and its reward table's cell is the reward cell.
+					prefab.transform.Find("_cell").gameObject.AddComponent<PRResultRewardCell>();
 					break;
 			}
 		}

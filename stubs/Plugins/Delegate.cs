@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[System.Serializable]
 public class Delegate
 {
 	public List<DelegateMessage> events = new List<DelegateMessage>();

@@ -2,6 +2,7 @@
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class DelegateMessage
 {
 	public Object target;

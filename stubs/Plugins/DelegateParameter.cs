@@ -1,4 +1,5 @@
 // Stands in for the parameter of an inspector delegate message: the value passed to the method.
+[System.Serializable]
 public class DelegateParameter
 {
 	public object value;

@@ -10,6 +10,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         public static Action<string> SceneBuilder;
+        public static Action<string, GameObject> PrefabBuilder;   // the host's inspector values of a prefab, by its Resources path
         public static List<Assembly> GameAssemblies;
         public static string LoadedScene { get; private set; }
 

@@ -55,7 +55,7 @@ namespace UnityEngine
                 return Cached("text:" + path, () => new TextAsset(File.ReadAllBytes(file)) { name = name });
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var prefab = (GameObject)Cached("prefab:" + path, () => MakePrefab(name));
+                var prefab = (GameObject)Cached("prefab:" + path, () => MakePrefab(name, path));
                 return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
@@ -76,11 +76,12 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
-        static GameObject MakePrefab(string name)
+        static GameObject MakePrefab(string name, string path)
         {
             GameObject go = Placeholders.Make(name, null, 0, true);
             Type script = Scripts.Find(name);
             if (script != null) EngineHost.Add(go, script);
+            EngineHost.PrefabBuilder?.Invoke(path, go);
             return go;
         }
     }

@@ -106,7 +106,7 @@ public class TutorialTests
 		Assert.Equal("PRTutorialScene", EngineHost.LoadedScene);
 		Assert.Equal(4, (int)_game.Server.User(uid)["tutorial"]);
 		Assert.Contains("PTR001", _game.Server.User(uid)["cleared"].Select(id => (string)id));
-		Assert.Equal(25, PRTutorialScene.Instance.tutorial_step);
+		Assert.Equal(26, PRTutorialScene.Instance.tutorial_step);   // the score view's animation ended: the script's next line
 	}
 
 	// The deco step: PRDeck's deco posts step 5 and the server decos the leader with five LOVELY stones to its max level.
