@@ -1,8 +1,9 @@
 /// <summary>
-/// Tutorial steps at which the card lists move the tutorial on: the card list during the deco
-/// lesson, then the pet list and the list shown again after equipping the pet.
+/// Tutorial steps at which the card lists move the tutorial on: a list opening while the pet is
+/// equipped (the member to pair), the pet list shown again after the equip, and the list coming
+/// back after the pet deco.
 /// </summary>
 public enum TutorialPhases
 {
-	PhaseRecommend = 4, PhaseMokkiGo = 7, PhaseMokki = 8
+	PhaseRecommend = 7, PhaseMokkiGo = 8, PhaseMokki = 9
 }
