@@ -93,6 +93,34 @@ public class TutorialTests
 		Assert.Empty((JObject)_game.Server.User(uid)["gifts"]);
 	}
 
+	// The in-song lessons on the local track: the play windows open on the dialog's touches, touches in the lanes hit each
+	// lesson's notes (taps, holds, slides, the jump's group 12), no retry, and the script's end brings the tutorial scene back.
+	[Fact]
+	public void TheInSongTutorialRunsOnTouchesAndReturnsToTheTutorial()
+	{
+		PlayerHost host = Named();
+		Touch(host, 6);
+		void Run(params object[] w) { for (int i = 0; i < w.Length; i += 3) { host.Execute("wait " + w[i]); host.Execute($"touch {w[i + 1]} 100 {w[i + 2]}"); } }
+		void Line() => Run(12, 360, "Began", 0, 360, "Ended");
+		string Panel() => GameObject.Find("/Script(Clone)/Panel").GetComponent<Text>().text;
+		host.Execute("wait 4");
+		Line();
+		for (int i = 0; i < 18; i++) Run(0, 120, "Began", 0, 120, "Ended", 0, 360, "Began", 0, 360, "Ended", 0, 600, "Began", 0, 600, "Ended");
+		host.Execute("wait 13");
+		Assert.StartsWith("タイミング良く", Panel());
+		Line(); host.Execute("wait 7"); Line(); Line();
+		Run(1.02, 360, "Began", 1, 360, "Ended", 0.97, 120, "Began", 1, 120, "Ended"); Line();
+		Run(1.52, 120, "Began", 0.5, 360, "Moved", 0.5, 360, "Ended", 0.97, 600, "Began", 0.5, 360, "Moved", 0.5, 360, "Ended"); Line();
+		host.Execute("wait 1.05");
+		foreach (int x in new[] { 120, 360, 600, 360, 120, 360 }) Run(0.47, x, "Began", 0, x, "Ended");
+		host.Execute("wait 13");
+		Assert.StartsWith("あなたのプレー", Panel());
+		Line(); host.Execute("wait 6"); Line(); host.Execute("wait 6");
+		Assert.Equal("PRTutorialScene", EngineHost.LoadedScene);
+		Assert.Equal(20, PRTutorialScene.Instance.tutorial_step);
+		Assert.Equal(new[] { 2 }, _game.Requests("tutorial").Select(r => (int)r["step"]));
+	}
+
 	// After the nickname: the song list, a helper and the unit, the song played and back to the tutorial scene.
 	[Fact]
 	public void TheGuidedSongPostsItsStepsAndReturnsToTheTutorial()
