@@ -78,6 +78,7 @@ public class PlayTests
 	{
 		PlayerHost host = Play();
 		Assert.Equal(_stamina - 5, (int)User["stamina"]);
+		Assert.Equal(2, PlayerPrefs.GetInt(MS.PREF_NEWSTAGE + "PTR001"));
 		MSStoreData data = PRCatalog.Instance.GameData;
 		PlayChart(host, "PTR001");
 		JArray chart = Chart("PTR001");
