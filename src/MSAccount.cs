@@ -167,7 +167,7 @@ public class MSAccount : MSDelegate
 		JObject exp_table = _userTable["exptable"].Value<JObject>();
 
 		int level = Level < exp_table.Count ? Level : exp_table.Count - 1;
-        int count = _userTable.Count;
+        int count = exp_table.Count;
 
 		pair.First = level != 1 ? _userTable["exptable"][(level-1).ToString()].Value<int>() : 0;
         pair.Second = level != count - 1 ? _userTable["exptable"][level.ToString()].Value<int>() : -1;
