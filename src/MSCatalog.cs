@@ -11,10 +11,9 @@ using System.Linq;
 public class MSCatalog : MSDelegate 
 {
 	/// <summary>
-	/// Never assigned in this class, so RefreshData, SetValue and the lookups need a subclass to
-	/// create it first.
+	/// Created empty here; subclasses may fill or replace it.
 	/// </summary>
-	protected Hashtable _catalog;
+	protected Hashtable _catalog = new Hashtable();
 
 	#region Singleton
 	
