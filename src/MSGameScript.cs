@@ -1305,8 +1305,11 @@ public class MSGameScript : MonoBehaviour
         _V_Bend = angleCtrl._V_CW_Y_Bend_Size_GLOBAL;
         // The cut-scene state machines run per frame, after executeCardSkill has set their enter
         // and exit flags.
-        MyCutScene();
-        FrCutScene();
+        if (cutScene != null)
+        {
+            MyCutScene();
+            FrCutScene();
+        }
     }
     /// <summary>
     /// Cycles the long-touch texture for a lit lane through indices 0 and 1. Anything out of that
@@ -1553,7 +1556,7 @@ public class MSGameScript : MonoBehaviour
     /// </summary>
     void executeCardSkill()
     {
-        if (PRCardSkillManager.Instance.SkillQueue.Count > 0)
+        if (PRCardSkillManager.Instance.SkillQueue.Count > 0 && cutScene != null)
         {
             Skill SkillQueue = PRCardSkillManager.Instance.SkillQueue.Peek();
             if (SkillQueue.CurrentActivity == Skill.Activity.ACTIVE)
@@ -2545,7 +2548,7 @@ public class MSGameScript : MonoBehaviour
         /**
 		 * 터치 구역 지정
 		 * */
-        if (action.position.y > cameraH * 0.3f)
+        if (action.position.y > cameraH * 0.3f && action.phase != TouchPhase.Ended)
         {
             return;
         }
@@ -3738,6 +3741,11 @@ public class MSGameScript : MonoBehaviour
         {
             Destroy(tr.gameObject);
         }
+        if (_noteObj.Count > startNote)
+        {
+            _noteObj.RemoveRange(startNote, _noteObj.Count - startNote);
+        }
+        lastGenerateNoteIdx = _noteObj.Count - 1;
 
         msGameValueStoreData.LoadNote();
     }
