@@ -115,7 +115,15 @@ public class MSHttpPost : dHttpPost, dPopupDialogDelegate
         }
 
         dLog.Debug("WWW text : \n" + www.text);
-        JObject _json = Newtonsoft.Json.Linq.JObject.Parse(www.text);
+        JObject _json = null;
+        try
+        {
+            _json = Newtonsoft.Json.Linq.JObject.Parse(www.text);
+        }
+        catch (JsonReaderException)
+        {
+            _json = null;
+        }
         if (_json == null || _json["code"] != null) {
             dLog.Warning("WWW Parse Error : \n" + www.text);
             return null;
