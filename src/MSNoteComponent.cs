@@ -148,11 +148,25 @@ public class MSNoteComponent : MonoBehaviour
 		_isNoteColorChange = true;
 	}
 
+	private void fillNotePrefabs()
+	{
+		if(ShortNote == null) ShortNote = MSGameScript.Instance.NotePrefabs[0];
+		if(LongNote == null) LongNote = MSGameScript.Instance.NotePrefabs[1];
+		if(LeftBottomNote == null) LeftBottomNote = MSGameScript.Instance.NotePrefabs[2];
+		if(RightBottomNote == null) RightBottomNote = MSGameScript.Instance.NotePrefabs[3];
+		if(TopLeftNote == null) TopLeftNote = MSGameScript.Instance.NotePrefabs[4];
+		if(TopRightNote == null) TopRightNote = MSGameScript.Instance.NotePrefabs[5];
+		if(MidNote == null) MidNote = MSGameScript.Instance.NotePrefabs[6];
+		if(EndNote == null) EndNote = MSGameScript.Instance.NotePrefabs[7];
+	}
+
 	void Start ()
 	{
 		// Without a note list no pieces are built; FixedUpdate also returns early when _note is
 		// null.
 		if(_note == null) return;
+
+		fillNotePrefabs();
 		
 		for(int i = _note.Count-1; i>=0; i--)
 		{
@@ -431,10 +445,12 @@ public class MSNoteComponent : MonoBehaviour
                         
                         midObjectTemp.transform.localPosition = localPos;
 
-						// This adds another child component to the mid piece on every Update while
-						// it is held.
-						MSNoteChildComponent childComp = midObjectTemp.AddComponent<MSNoteChildComponent>();
-						childComp.Init(this, _note[i]);
+						// This adds a child component to the mid piece only if it has none yet.
+						if(midObjectTemp.GetComponent<MSNoteChildComponent>() == null)
+						{
+							MSNoteChildComponent childComp = midObjectTemp.AddComponent<MSNoteChildComponent>();
+							childComp.Init(this, _note[i]);
+						}
 				}
 			}
 		}
