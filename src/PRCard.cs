@@ -309,6 +309,7 @@ public class PRCard : MSCard
 
 		prCard._exp = _exp;
 		prCard._level = _level;
+		prCard._isEvolve = _isEvolve;
 		
         // Clone assumes exactly three stats are present; fewer throws ArgumentOutOfRangeException.
         prCard._stat.Add(new PR.Status() { Brand = _stat[0].Brand, Value = _stat[0].Value });
@@ -502,10 +503,11 @@ public class PRCard : MSCard
                 last_stat = _last_stat[i];
             }
 
-            // The per-level step is computed in integer division before FloorToInt, so the
-            // remainder is dropped: base 100, last 250, max level 50 gives (150/49)=3 per level,
-            // so level 50 yields 247, not 250. A max level of 1 divides by zero.
-            int val = stat.Value + Mathf.FloorToInt((last_stat - stat.Value) / (GetMaxLevel() - 1)) * (level - 1);
+            // The gain is scaled by level before flooring, so the max level reaches the last
+            // value: base 100, last 250, max level 50 yields 250 at level 50. A max level of 1
+            // yields the last value directly.
+            int maxLevel = GetMaxLevel();
+            int val = maxLevel <= 1 ? last_stat : stat.Value + Mathf.FloorToInt((float)(last_stat - stat.Value) * (level - 1) / (maxLevel - 1));
 
             stats.Add(new PR.Status() { Brand = stat.Brand, Value = val });
         }

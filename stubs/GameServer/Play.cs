@@ -226,7 +226,8 @@ namespace GameServer
                 JArray attr = (JArray)_data["cardattr"][(string)card["cardid"]];
                 int max = (int)Info["cardstat"]["maxLevel"][(string)Info["cardinfo"][(string)card["cardid"]]["grade"]];
                 foreach (JArray stat in attr)
-                    stats[Array.IndexOf(Brands, (string)stat[0])] += (int)stat[1] + ((int)stat[2] - (int)stat[1]) / (max - 1) * ((int)card["level"] - 1);
+                    stats[Array.IndexOf(Brands, (string)stat[0])] += max <= 1 ? (int)stat[2]
+                        : (int)stat[1] + (int)Math.Floor((float)((int)stat[2] - (int)stat[1]) * ((int)card["level"] - 1) / (max - 1));
                 if ((string)card["pet"] != null)
                     foreach (JProperty stat in ((JObject)PetBlock(user["pets"][(string)card["pet"]])["attribute"]).Properties().SelectMany(s => ((JObject)s.Value).Properties()))
                         stats[Array.IndexOf(Brands, stat.Name)] += (int)stat.Value;
