@@ -240,11 +240,11 @@ public class PRCardGachaView : dLayout, IPointerDownHandler, IPointerUpHandler, 
 			GameObject dialogObj = PRUI.Instance.AddDialog("PRCardDialog", null, true);
 			
 			// With exactly one new card the dialog shows that card's details; otherwise it lists
-			// all of _cards. It reads _cards[0], which only matches the shown card when the first
-			// entry in _cards is a new one.
+			// all of _cards. It reads the first entry in _cards whose Second flag is false, which is
+			// the card that was shown.
 			if(_arrGachaImg.Count == 1)
 			{
-				Pair<PRCard, bool> temp = _cards.ToArray()[0];
+				Pair<PRCard, bool> temp = _cards.Find(c => c.Second == false);
 				dialogObj.GetComponent<PRCardDialog>().setType<PRCard>(PRCardDialog.INFO_TYPE.CARD_DETAIL, temp.First);
 			}
 			else
@@ -377,7 +377,7 @@ public class PRCardGachaView : dLayout, IPointerDownHandler, IPointerUpHandler, 
 
 			if (_arrGachaImg.Count == 1)
 			{
-				Pair<PRPet, bool> temp = _pets.ToArray()[0];
+				Pair<PRPet, bool> temp = _pets.Find(p => p.Second == false);
 				dialogObj.GetComponent<PRCardDialog>().setType<PRPet>(PRCardDialog.INFO_TYPE.PET_DETAIL_1, temp.First);
 			}
 			else
@@ -726,7 +726,7 @@ public class PRCardGachaView : dLayout, IPointerDownHandler, IPointerUpHandler, 
 				iTween.Stop(_aniCardPan.gameObject);
 				// A Quaternion with all four components set to 0 is not a valid rotation.
 				// Quaternion.identity is the usual no-rotation value.
-				_aniCardPan.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+				_aniCardPan.transform.localRotation = Quaternion.identity;
 				
 				_imgLine.SetActive(false);
 				color = _maskObj.GetComponent<Image>().color;
