@@ -537,10 +537,10 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 		tapCell.GetComponent< RectTransform >().anchoredPosition = new Vector2( 91 + x * 126, -(157 + y * 128));
 		tapCell.transform.GetComponent< RectTransform >().localScale = new Vector3( .55f, .55f, .55f );
 
-		if( tapCell.GetComponentInChildren< dButton >() != null )
+		if( target != null && tapCell.GetComponentInChildren< dButton >() != null )
 		{
 			// The lambda captures this call's target, so each cell opens the details for its own
-			// entry. Padding cells with a null target open the dialog without setting a type.
+			// entry. Padding cells with a null target get no listener.
 			tapCell.GetComponentInChildren< dButton >().onClick.AddListener( () => { onClick( target ); } );
 		}
 	}
