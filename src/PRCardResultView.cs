@@ -249,7 +249,7 @@ public class PRCardResultView : dLayout, IPointerDownHandler
 				value = 10;
 			}
 			_aniEffect1.FadeTo (0.5f, 0f, iTween.LoopType.none, iTween.EaseType.linear, "runAniCardDeco", gameObject, 0, value);
-			_aniEffect2.FadeTo (0.5f, 0f, iTween.LoopType.none, iTween.EaseType.linear, "runAniCardDeco", gameObject, 0, value);
+			_aniEffect2.FadeTo (0.5f, 0f, iTween.LoopType.none, iTween.EaseType.linear, "runAniCardDeco", null, 0);
 			break;
 
 		case 5:
