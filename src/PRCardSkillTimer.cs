@@ -18,12 +18,12 @@ public class PRCardSkillTimer : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// EndTime reads and writes the same target field as TargetTime, not _endTime.
+	/// EndTime reads and writes the counted _endTime.
 	/// </summary>
 	public float EndTime
 	{
-		set{ this._targetTime = value; }
-		get{ return this._targetTime; }
+		set{ this._endTime = value; }
+		get{ return this._endTime; }
 	}
 	
 	public float TargetTime
