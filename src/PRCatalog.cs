@@ -184,7 +184,8 @@ public class PRCatalog : MSCatalog, dAdapter
 
       JToken token;
       // The friend list is read from data.ingamefriend, even when the tutorial url was used.
-      if(json["data"]["ingamefriend"].Value<JObject>().TryGetValue("friendlist", out token))
+      JObject ingamefriend = json.SelectToken("data.ingamefriend") as JObject;
+      if(ingamefriend != null && ingamefriend.TryGetValue("friendlist", out token))
       {
         if(token.Type == JTokenType.Object){
           foreach(var pair in token.Value<JObject>())
@@ -200,10 +201,9 @@ public class PRCatalog : MSCatalog, dAdapter
           // Friends who are new users move toward the end of the list. List.Sort is not stable, so
           // the order of the other friends is not kept.
           _friends.Sort((PRFriend x, PRFriend y)=>{
-            if(x.IsNewUser()) return 1;
-            if(y.IsNewUser()) return -1;
+            if(x.IsNewUser() == y.IsNewUser()) return 0;
 
-            return 0;
+            return x.IsNewUser() ? 1 : -1;
 
           });
 
