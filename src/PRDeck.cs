@@ -150,6 +150,8 @@ public class PRDeck : MSDeck, dAdapter {
 
         else if(role == "judge_count")
           _group = Group.PERFECT_PLAY_COUNT;
+        else if(role == "judge_time")
+          _group = Group.PERFECT_PLAY_TIME;
 
         // effect 내용
         switch(_group)
@@ -932,9 +934,9 @@ public class PRDeck : MSDeck, dAdapter {
     ret.First = cardLevel;
     // This is the fill ratio within the current level. For example, bounds 100..250 with a total
     // exp of 175 give (175-100)/(250-100) = 0.5.
-    ret.Second = ((float)cardtotalExp - (float)temp.First) / ((float)temp.Second - (float)temp.First);
+    ret.Second = (temp.Second == -1) ? 1 : ((float)cardtotalExp - (float)temp.First) / ((float)temp.Second - (float)temp.First);
     // 레벨업!
-    while(temp.Second <= cardtotalExp)
+    while(temp.Second != -1 && temp.Second <= cardtotalExp)
     {
       cardLevel++;
       temp = GetLevelByExtremeValue(cardLevel);
