@@ -54,6 +54,7 @@ public class PRFriendSearchView : dLayout
                 if (dataroot.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("friend", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
                 {
                     // Only the first entry is used; the loop breaks after it.
+                    bool found = false;
                     foreach (var obj in container.Value<Newtonsoft.Json.Linq.JObject>())
                     {
                         //UIDをもっていない
@@ -62,9 +63,10 @@ public class PRFriendSearchView : dLayout
                         // the key is copied in before Init.
                         defaultJson["uid"] = obj.Key;
 
-                        _friend.Init(defaultJson, PRFriend.FTYPE.INVITE);
+                        found = _friend.Init(defaultJson, PRFriend.FTYPE.INVITE);
                         break;
                     }
+                    if (!found) return;
 
                     // The result view is swapped in only after a hit, so InitFriend runs on a
                     // filled _friend.
@@ -82,7 +84,7 @@ public class PRFriendSearchView : dLayout
     /// </summary>
     public void InitFriend()
     {
-        if (_friend != null)
+        if (_friend != null && _friend.Main_card != null)
         {
             var card = _friend.Main_card;
             // The card image is parented with worldPositionStays false so it takes the slot's
