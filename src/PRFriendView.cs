@@ -176,10 +176,13 @@ public class PRFriendDeleteDialog : dPopupDialog
 		txtName.text = friend.UserName;
 		txtMsg.text = friend.Comment;
 		
-		// Unlike the list cell, this assumes Main_card is set.
-		friend.Main_card.GetThumbnail(imgPro.gameObject);
+		// As in the list cell, a friend with no main card keeps the default images.
+		if(friend.Main_card != null)
+		{
+			friend.Main_card.GetThumbnail(imgPro.gameObject);
 
-        imgRank.sprite = dUtils.GetSpriteFindInTexture("Common/Common", string.Format("common_img_userrank_{0}_bg", PR.GetBrand(friend.Main_card.Brand)).ToLower());
+			imgRank.sprite = dUtils.GetSpriteFindInTexture("Common/Common", string.Format("common_img_userrank_{0}_bg", PR.GetBrand(friend.Main_card.Brand)).ToLower());
+		}
 		
 		lastTime();
 	}
