@@ -109,6 +109,8 @@ public class PRGameJumpEnterAni : MonoBehaviour {
             else
             {
                 BgChangeEnterBG.SetActive(false);
+                _setEffectEnterBgAlphaToZero = false;
+                _setEffectEnterBgColor.w = 1.0f;
             }
         }
     }
