@@ -71,7 +71,7 @@ public class PRGameRailSwap : MonoBehaviour {
 			EffectParticle.Play();
 			EffectParticle1.gameObject.SetActive(true);
 			EffectParticle1.Play();			
-			iTween.MoveTo(RailPrism, iTween.Hash("oncompletetarget", gameObject, "oncomplete", "EndAnim", "position", pos1, "time", 1.5f, "easetype", iTween.EaseType.easeInExpo));
+			iTween.MoveTo(RailPrism, iTween.Hash("oncompletetarget", gameObject, "oncomplete", "EndAnim", "position", pos2, "time", 1.5f, "easetype", iTween.EaseType.linear));
 		}
 	}
 
