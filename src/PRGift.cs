@@ -262,8 +262,8 @@ public class PRGift
 		}
 		public Object(Type type, int value)
 		{
-			// The type argument is ignored here; every entry built this way is GOLD.
-			_type = Type.GOLD;
+			// The entry takes the given type and value.
+			_type = type;
 			_count = value;
 		}
 		public string UID
