@@ -58,6 +58,14 @@ public class PRMainCardView : dLayout, IPointerDownHandler, IPointerUpHandler
             _cardsObj[2].GetComponent<RectTransform>().anchorMax = _viewCardPosition.GetComponent<RectTransform>().anchorMax;
             _cardsObj[2].GetComponent<RectTransform>().localScale = _viewCardPosition.GetComponent<RectTransform>().localScale;
         }
+
+        // Start on the first filled slot and show its card.
+        while (_index < 2 && _cards[_index] == null) {
+            _index++;
+        }
+        if (_cards[_index] != null) {
+            _cardsObj[_index].SetActive(true);
+        }
     }
 
     /// <summary>
@@ -72,10 +80,13 @@ public class PRMainCardView : dLayout, IPointerDownHandler, IPointerUpHandler
                 _index = 2;
             }
 
-            // Stepping left skips one empty slot. With only slot 2 empty, going left from 0 lands
+            // Stepping left skips empty slots. With only slot 2 empty, going left from 0 lands
             // on 1.
-            if (_cards[_index] == null) {
+            while (_cardCount > 0 && _cards[_index] == null) {
                 _index--;
+                if (_index < 0) {
+                    _index = 2;
+                }
             }
             _cardsObj[_index].SetActive(true);
         }
@@ -86,10 +97,12 @@ public class PRMainCardView : dLayout, IPointerDownHandler, IPointerUpHandler
                 _index = 0;
             }
 
-            // Stepping right onto an empty slot jumps back to slot 0, which assumes the cards fill
-            // the first slots.
-            if (_cards[_index] == null) {
-                _index = 0;
+            // Stepping right skips empty slots, wrapping past slot 2 to slot 0.
+            while (_cardCount > 0 && _cards[_index] == null) {
+                _index++;
+                if (_index > 2) {
+                    _index = 0;
+                }
             }
 
             _cardsObj[_index].SetActive(true);
