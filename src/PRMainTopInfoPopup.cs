@@ -61,12 +61,11 @@ public class PRMainTopInfoPopup : dPopupDialog
                 TimeSpan ts = TimeSpan.FromSeconds(time);
 
                 int hour = 0;
-                // TimeSpan.Hours is only 0 to 23, so days are dropped and the cap at 99 never
-                // triggers; 25 hours shows as 01.
-                if(ts.Hours >= 0 && ts.Hours <= 99) {
-                    hour = ts.Hours;
+                // Whole hours including days, capped at 99; 25 hours shows as 25.
+                if((int)ts.TotalHours >= 0 && (int)ts.TotalHours <= 99) {
+                    hour = (int)ts.TotalHours;
                 }
-                else if(ts.Hours > 99) {
+                else if((int)ts.TotalHours > 99) {
                     hour = 99;
                 }
 
