@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 using UnityEngine.UI;
 
 public class PRMissionViewComponent : dLayout {
@@ -21,6 +22,7 @@ public class PRMissionViewComponent : dLayout {
 	PRTrack.Mission[] _arrMission;
 	PRMissionViewComponent.ViewType _viewType;
 	PRResult _resultObj;
+	List<GameObject> _listThumb = new List<GameObject>();
 
 	// 初期化の関数
 	public void InitView(PRTrack song,PRMissionViewComponent.ViewType type,PRResult result) {
@@ -112,6 +114,13 @@ public class PRMissionViewComponent : dLayout {
 			imgCrown3.sprite = dUtils.GetSpriteFindInTexture("Playlist/Playlist","ml_img_tiara_1");
 		}
 
+		foreach(GameObject thumb in _listThumb) {
+			if(thumb != null) {
+				Destroy(thumb);
+			}
+		}
+		_listThumb.Clear();
+
 		// ミッション画像の表示
 		for(int sk = 0; sk < _arrMission.Length; sk++) {
 
@@ -165,7 +174,7 @@ public class PRMissionViewComponent : dLayout {
 					imgRewardBack.enabled = false;
 
 					PRCard card = PRDeck.Instance.GetConstCard(mission.Reward.GiftUID);
-					card.GetThumbnail(view.gameObject);
+					_listThumb.Add(card.GetThumbnail(view.gameObject));
 				}
 				else if(reward.Type == PRGift.Type.PET) {
 					imgRewardBack.enabled = false;
@@ -173,6 +182,7 @@ public class PRMissionViewComponent : dLayout {
 					PRPet pet = PRDeck.Instance.GetConstPet(mission.Reward.GiftUID);
 					GameObject petObj = pet.GetThumbnail();
 					petObj.transform.SetParent(view.transform);
+					_listThumb.Add(petObj);
 				}
 				else if(reward.Type == PRGift.Type.STONE) {
 					imgReward.sprite = PR.GetStoneSprite(reward.Stone);
