@@ -34,11 +34,17 @@ public class PRShop : MSShop, dAdapter
 
 	public override void RefreshData(JObject json)
 	{
-		// Every group table is dropped here, so after this call a group has a table only if its
-		// section was present in json. Group 5 is the exception and is always recreated below.
-		// Indexing a missing group in GetProducts or the gacha getters throws
+		// Every group table from 0 to 5 is created here if missing, and existing tables and their
+		// products are kept, so a section absent from json leaves that group as it was.
+		// Indexing a group in GetProducts or the gacha getters therefore does not throw
 		// KeyNotFoundException.
-		this._products.Clear();
+		for (int group = 0; group <= 5; group++)
+		{
+			if (!this._products.ContainsKey(group))
+			{
+				this._products[group] = new Hashtable();
+			}
+		}
 		Hashtable table;
 		JToken section;
 		if (json.TryGetValue("songshop", out section))
