@@ -67,9 +67,9 @@ public class PRShowCell : dTableViewCell
                 {
                     PRTrack track = PRCatalog.Instance.GetTrack(jtoken.Value<string>());
 
-                    // This indexes "rank" directly, so a RANK condition with "songid" but no
-                    // "rank" field fails here before the guarded rank check below.
-                    Debug.Log(objCond["rank"].Value<int>());
+                    // This logs the raw "rank" token, which is null when a RANK condition has
+                    // "songid" but no "rank" field.
+                    Debug.Log(objCond["rank"]);
                     // A missing prerequisite track (null) gives no message, so the rank check
                     // below decides alone.
                     if (track != null && track.IsClear() == false)
