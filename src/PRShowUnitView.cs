@@ -219,14 +219,20 @@ public class PRShowUnitView : dLayout, dTableViewDelegate
             if (x.Second == y.Second) { return 0; } else if (x.Second > y.Second) { return -1; } else { return 1; };
         });
 
-        // Expects at least three distinct brands across the unit and friend; fewer would run past
-        // the end of the list.
+        // With fewer than three distinct brands across the unit and friend, the remaining slots
+        // show the placeholder value.
         for(int i=0;i<3;i++)
         {
-            var stat = _arrTotalStat[i];
-
             PRStatImage _Stat = _stats[i].GetComponent<PRStatImage>();
-            _Stat.setInfo(stat.First, stat.Second);
+            if (i < _arrTotalStat.Count)
+            {
+                var stat = _arrTotalStat[i];
+                _Stat.setInfo(stat.First, stat.Second);
+            }
+            else
+            {
+                _Stat.setInfo(PR.Brand.COOL, 0);
+            }
         }
     }
 
