@@ -205,7 +205,7 @@ public class PRTrack : MSTrack
 				newStage.Value<JObject> ().TryGetValue ("added", out updated);
 			}
 
-			if (updated.Type == JTokenType.Object)
+			if (updated != null && updated.Type == JTokenType.Object)
 			{
 				JObject jobj = updated.Value<JObject> () [UID].Value<JObject> ();
 
