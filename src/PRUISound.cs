@@ -174,8 +174,8 @@ public class PRUISound : MonoBehaviour
     }
 
     /// <summary>
-    /// Steps must come in order: start_3 calls _tutorialTimer.Stop() without a null check, so an
-    /// earlier step must have started that timer.
+    /// Steps are expected in order: start_3 stops _tutorialTimer only if an earlier step has
+    /// started that timer.
     /// </summary>
     public void PlayTutorialMusic(string step)
     {
@@ -247,7 +247,7 @@ public class PRUISound : MonoBehaviour
         else if (step == "start_3") //TUTORIAL_START_3
         {
             AudioBgm.Stop();
-            _tutorialTimer.Stop();
+            if (_tutorialTimer != null) _tutorialTimer.Stop();
             _tutorialTimer = null;
             if (_timer != null)
             {
@@ -278,7 +278,7 @@ public class PRUISound : MonoBehaviour
         AudioBgm.Stop();
         // If this runs before the start_2 callback has set _tutorialTimer, the field is still null
         // here.
-        _tutorialTimer.Stop();
+        if (_tutorialTimer != null) _tutorialTimer.Stop();
         _tutorialTimer = null;
     }
 
