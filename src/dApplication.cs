@@ -28,7 +28,7 @@ public class dApplication
 		dLog.Debug("dApplication Awake");
 
 		float ratio = ( 2f / 3f );
-		Camera.main.fieldOfView = 60f * ratio / ( Camera.main.pixelWidth / Camera.main.pixelHeight );
+		Camera.main.fieldOfView = 60f * ratio / ( (float)Camera.main.pixelWidth / Camera.main.pixelHeight );
 		
 		if( _views == null )
 		{
