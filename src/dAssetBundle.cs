@@ -142,7 +142,7 @@ public class dAssetBundle
 	}
 
 	/// <summary>
-	/// Unloads every bundle but keeps the entries in the list.
+	/// Unloads every bundle and removes the entries from the list.
 	/// </summary>
 	public static void UnloadAsset( bool unloadAllLoadedObjects )
 	{
@@ -150,5 +150,6 @@ public class dAssetBundle
 		{
 			a.bundle.Unload(unloadAllLoadedObjects);
 		}
+		_bundle.Clear();
 	}
 }
