@@ -45,12 +45,8 @@ public class dMonitor {
         foreach (KeyValuePair<string, List<dObserver>> observerList in _monitor)
         {
             //移除list中的觀察者
-            if (observerList.Value.Remove(observer))
-            {
-                // Stops after the first key that held the observer, so it stays subscribed under
-                // any other keys.
-                break;
-            }
+            // Checks every key, so the observer is removed from all keys it was subscribed under.
+            observerList.Value.Remove(observer);
         }
     }
 
