@@ -146,9 +146,10 @@ public class dNumber : MonoBehaviour
             char num = _numberString[i];
             GameObject obj = new GameObject(i.ToString());
             Image image = obj.AddComponent<Image>();
-            // int.Parse throws on a comma, so isComma true fails here whenever the number has four
-            // or more digits.
-            int tNum = int.Parse(num.ToString());
+            // A comma has no digit index, so it gets no sprite from the array.
+            int tNum;
+            if (!int.TryParse(num.ToString(), out tNum))
+                tNum = sprites.Length;
             Sprite sprite = null;
             if (tNum < sprites.Length)
                 sprite = sprites[tNum];
