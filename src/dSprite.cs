@@ -64,10 +64,11 @@ public class dSprite : MonoBehaviour {
             {
 
                 // Create the sprite with src set to the load BG image.
-                Rect rect = new Rect(0, 0, www.texture.width, www.texture.height);
+                Texture2D tex = www.texture;
+                Rect rect = new Rect(0, 0, tex.width, tex.height);
 
                 //assign the loaded image
-                _image.sprite = Sprite.Create(www.texture, rect, new Vector2(0.5f, 0.5f));
+                _image.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
 
                 //調整比例
                 if (size.x > -1 && size.y > -1)
