@@ -425,6 +425,10 @@ public class dTableView : dLayout , IDragHandler,IEndDragHandler{
 			}
 		}
 
+		if (n < 0) {
+			n = 0;
+		}
+
 		// Snapping happens only between the ends of the scroll range, so dragging past either end
 		// does not change the page.
 		if (_scrollRect.horizontalNormalizedPosition > 0 && _scrollRect.horizontalNormalizedPosition <1){
