@@ -66,6 +66,13 @@ public class PRProfileDialog : dPopupDialog
 			_collection = _user.Collection;
 		}
 
+		// As in the friend list, a user with no main card keeps the default card, stats and rank.
+		if(card == null)
+		{
+			initCollection();
+			return;
+		}
+
 		int cnt = 0;
 		// One status image per merged status, placed in viewStats in order; more statuses than
 		// viewStats entries throws IndexOutOfRange.
