@@ -85,6 +85,15 @@ public class CardTests
 	}
 
 	[Fact]
+	public void ACardAtItsMaxLevelHasTheStatsOfItsLastAttribute()
+	{
+		_host = _game.Start(Server.ReturningUserId);
+		User["cards"]["c1"]["level"] = 10;   // 1_1_2 (grade 2) at its max level: LOVELY 220-880, POP 146-586, COOL 110-440
+		GameFixture.TapStart(_host);
+		Assert.Equal(new[] { 880, 586, 440 }, PRDeck.Instance.GetMyCard("c1").Status.Select(s => s.Value).ToArray());
+	}
+
+	[Fact]
 	public void DecoSpendsStonesAndCoinsAndLevelsTheCardAsPreviewed()
 	{
 		PRCardListLayout list = Open(2);

@@ -61,6 +61,23 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void TheMainCardsStartOnTheFirstFilledSlotAndSwipesSkipTheEmptyOne()
+	{
+		PlayerHost host = _game.Start(Server.ReturningUserId);
+		_game.Server.User(Server.ReturningUserId)["units"]["1ST"]["cards"][0] = null;
+		GameFixture.TapStart(host);
+		PRMainCardView cards = Object.FindObjectOfType<PRMainView>()._viewCardLayer;
+		Assert.True(cards._cardsObj[1].activeSelf);
+
+		string path = "\"" + GameFixture.PathOf(cards.gameObject) + "\"";
+		void Swipe() { host.Execute("pointer " + path + " down 600 640"); host.Execute("pointer " + path + " up 100 640"); }
+		Swipe();
+		Assert.True(cards._cardsObj[2].activeSelf);
+		Swipe();   // past slot 2 and over the empty slot 0
+		Assert.True(cards._cardsObj[1].activeSelf);
+	}
+
+	[Fact]
 	public void BuyStaminaFillsItForGemsAndIsRefusedWhenGemsAreShort()
 	{
 		PlayerHost host = _game.Home(Server.ReturningUserId);

@@ -156,6 +156,23 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void AFingerReleasedAboveTheLanesLeavesTheNextTapInItsLaneJudged()
+	{
+		PlayerHost host = Play();
+		MSGameScript game = MSGameScript.Instance;
+		MSStoreData data = PRCatalog.Instance.GameData;
+		JArray first = (JArray)Chart("PTR001")[0];   // a tap in lane 1
+		WaitFor(host, () => game.duration > 1, 0);
+		host.Execute("touch 120 100 Began");
+		host.Execute("touch 120 1000 Ended");
+		while (game.duration < (float)first[1] + data.NoteSync - 0.5f / 60) host.Execute("wait 0.016");
+		host.Execute("touch 120 100 Began");
+		host.Execute("touch 120 100 Ended");
+		Assert.Equal(1, data.CountPerfect);
+		Assert.Equal(0, data.CountMiss);
+	}
+
+	[Fact]
 	public void PauseStopsTheMusicClockResumeGoesOnAndExitEndsAFail()
 	{
 		PlayerHost host = Play();
