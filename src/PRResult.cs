@@ -60,28 +60,28 @@ public class PRResult
   public PRResult(JObject json, PRCard[] card)
   {
     PreCards = card;
-    JObject jObject = json["endgame"].Value<JObject>();
-    totalScore = jObject["totalScore"].Value<int>();
-    grade = jObject["grade"].Value<string>();
-    isBestScore = jObject["score"]["isBestScore"].Value<bool>();
+    JObject endgame = json["endgame"].Value<JObject>();
+    totalScore = endgame["totalScore"].Value<int>();
+    grade = endgame["grade"].Value<string>();
+    isBestScore = endgame["score"]["isBestScore"].Value<bool>();
     // On a new best the current score is the best; otherwise the previous best is kept. Ranking
     // below follows the same rule.
     if (isBestScore)
     {
-      bestScore = jObject["score"]["currentScore"].Value<int>();
+      bestScore = endgame["score"]["currentScore"].Value<int>();
     }
     else
     {
-      bestScore = jObject["score"]["prevBestScore"].Value<int>();
+      bestScore = endgame["score"]["prevBestScore"].Value<int>();
     }
-    isBestRanking = jObject["ranking"]["isBestRanking"].Value<bool>();
+    isBestRanking = endgame["ranking"]["isBestRanking"].Value<bool>();
     if (isBestRanking)
     {
-      ranking = jObject["ranking"]["currentRanking"].Value<int>();
+      ranking = endgame["ranking"]["currentRanking"].Value<int>();
     }
     else
     {
-      ranking = jObject["ranking"]["prevRanking"].Value<int>();
+      ranking = endgame["ranking"]["prevRanking"].Value<int>();
     }
     // -1 from the server means no value yet; it is shown as 0. For example prevRanking -1 becomes
     // ranking 0.
@@ -93,71 +93,70 @@ public class PRResult
     {
       ranking = 0;
     }
-    rewardCoin = jObject["ingameReward"]["COIN"].Value<int>();
-    rewardExp = jObject["ingameReward"]["USEREXP"].Value<int>();
+    rewardCoin = endgame["ingameReward"]["COIN"].Value<int>();
+    rewardExp = endgame["ingameReward"]["USEREXP"].Value<int>();
     Stones = new List<Pair<PR.Stone, int>>();
     Pets = new List<PRPet>();
-    JToken value;
+    JToken stones;
     // STONE is nested two levels deep, and each inner number becomes one stone and count pair; if
     // STONE is absent or not an object, Stones stays empty.
-    if (jObject["ingameReward"].Value<JObject>().TryGetValue("STONE", out value) && value.Type == JTokenType.Object)
+    if (endgame["ingameReward"].Value<JObject>().TryGetValue("STONE", out stones) && stones.Type == JTokenType.Object)
     {
-      foreach (KeyValuePair<string, JToken> item in value.Value<JObject>())
+      foreach (KeyValuePair<string, JToken> brandEntry in stones.Value<JObject>())
       {
-        string key = item.Key;
-        foreach (KeyValuePair<string, JToken> item2 in value.Value<JObject>()[key].Value<JObject>())
+        string brand = brandEntry.Key;
+        foreach (KeyValuePair<string, JToken> sizeEntry in stones.Value<JObject>()[brand].Value<JObject>())
         {
-          string key2 = item2.Key;
+          string size = sizeEntry.Key;
           Pair<PR.Stone, int> pair = new Pair<PR.Stone, int>();
-          pair.First = PR.GetStone(key, key2);
-          pair.Second = item2.Value.Value<int>();
+          pair.First = PR.GetStone(brand, size);
+          pair.Second = sizeEntry.Value.Value<int>();
           Stones.Add(pair);
         }
       }
     }
-    JToken value2;
+    JToken pets;
     // Only the pet keys are read; their values are ignored.
-    if (jObject["ingameReward"].Value<JObject>().TryGetValue("PET", out value2) && value2.Type == JTokenType.Object)
+    if (endgame["ingameReward"].Value<JObject>().TryGetValue("PET", out pets) && pets.Type == JTokenType.Object)
     {
-      foreach (KeyValuePair<string, JToken> item3 in value2.Value<JObject>())
+      foreach (KeyValuePair<string, JToken> pet in pets.Value<JObject>())
       {
-        PRPet constPet = PRDeck.Instance.GetConstPet(item3.Key);
-        Pets.Add(constPet);
+        Pets.Add(PRDeck.Instance.GetConstPet(pet.Key));
       }
     }
     _levelupvalue = new Pair<StatValue, StatValue>();
-    StatValue statValue = new StatValue();
-    statValue.Life = PRAccount.Instance.Life;
-    statValue.Stamina = PRAccount.Instance.CurrentStamina;
-    statValue.Friend = PRAccount.Instance.CountOfFriend;
-    statValue.Rank = PRAccount.Instance.Level;
+    StatValue before = new StatValue();
+    before.Life = PRAccount.Instance.Life;
+    before.Stamina = PRAccount.Instance.CurrentStamina;
+    before.Friend = PRAccount.Instance.CountOfFriend;
+    before.Rank = PRAccount.Instance.Level;
     // Exp starts from Level, not an experience value, so before and after match unless "rankUp"
     // replaces them.
-    statValue.Exp = PRAccount.Instance.Level;
-    StatValue statValue2 = new StatValue();
-    statValue2.Life = PRAccount.Instance.Life;
-    statValue2.Stamina = PRAccount.Instance.CurrentStamina;
-    statValue2.Friend = PRAccount.Instance.CountOfFriend;
-    statValue2.Rank = PRAccount.Instance.Level;
-    statValue2.Exp = PRAccount.Instance.Level;
-    _levelupvalue.First = statValue;
-    _levelupvalue.Second = statValue2;
-    JToken value3;
+    before.Exp = PRAccount.Instance.Level;
+    StatValue after = new StatValue();
+    after.Life = PRAccount.Instance.Life;
+    after.Stamina = PRAccount.Instance.CurrentStamina;
+    after.Friend = PRAccount.Instance.CountOfFriend;
+    after.Rank = PRAccount.Instance.Level;
+    after.Exp = PRAccount.Instance.Level;
+    _levelupvalue.First = before;
+    _levelupvalue.Second = after;
+    JToken rankUpToken;
     // Without a "rankUp" object both sides keep the same account values, so IsLevelUp returns
     // false; with it, the account snapshot is overwritten by the server's before and after stats.
-    if (jObject.TryGetValue("rankUp", out value3) && value3.Type == JTokenType.Object)
+    if (endgame.TryGetValue("rankUp", out rankUpToken) && rankUpToken.Type == JTokenType.Object)
     {
-      JObject jObject2 = value3.Value<JObject>();
-      statValue.Life = jObject2["stat"]["before"]["life"].Value<int>();
-      statValue.Stamina = jObject2["stat"]["before"]["stamina"].Value<int>();
-      statValue.Friend = jObject2["stat"]["before"]["friend"].Value<int>();
-      statValue.Rank = jObject2["rank"]["before"].Value<int>();
-      statValue.Exp = jObject2["exp"]["before"].Value<int>();
-      statValue2.Life = jObject2["stat"]["after"]["life"].Value<int>();
-      statValue2.Stamina = jObject2["stat"]["after"]["stamina"].Value<int>();
-      statValue2.Friend = jObject2["stat"]["after"]["friend"].Value<int>();
-      statValue2.Rank = jObject2["rank"]["after"].Value<int>();
-      statValue2.Exp = jObject2["exp"]["after"].Value<int>();
+      JObject rankUp = rankUpToken.Value<JObject>();
+      before.Life = rankUp["stat"]["before"]["life"].Value<int>();
+      before.Stamina = rankUp["stat"]["before"]["stamina"].Value<int>();
+      before.Friend = rankUp["stat"]["before"]["friend"].Value<int>();
+      before.Rank = rankUp["rank"]["before"].Value<int>();
+      before.Exp = rankUp["exp"]["before"].Value<int>();
+      after.Life = rankUp["stat"]["after"]["life"].Value<int>();
+      after.Stamina = rankUp["stat"]["after"]["stamina"].Value<int>();
+      after.Friend = rankUp["stat"]["after"]["friend"].Value<int>();
+      after.Rank = rankUp["rank"]["after"].Value<int>();
+      after.Exp = rankUp["exp"]["after"].Value<int>();
     }
     track = PRCatalog.Instance.GameData.Track;
     // SetValue runs before CurMission is read, so preMissionStage holds the mission stage after
@@ -166,26 +165,25 @@ public class PRResult
     gameData = PRCatalog.Instance.GameData;
     preMissionStage = track.CurMission;
     arrMissionSuccess = new List<string>();
-    JToken value4;
-    if (jObject.TryGetValue("missionSuccess", out value4) && value4.Type == JTokenType.Array)
+    JToken missionSuccess;
+    if (endgame.TryGetValue("missionSuccess", out missionSuccess) && missionSuccess.Type == JTokenType.Array)
     {
-      foreach (JToken item4 in value4.Value<JArray>())
+      foreach (JToken mission in missionSuccess.Value<JArray>())
       {
-        string item5 = item4.Value<string>();
-        arrMissionSuccess.Add(item5);
+        arrMissionSuccess.Add(mission.Value<string>());
       }
     }
-    JToken value5;
+    JToken friendRecommend;
     // Only the first recommended friend is used: its key becomes "uid", it fills the shared Friend
     // object, and the loop stops. With no recommendation the shared Friend is cleared to null.
-    if (jObject.TryGetValue("friend_recommend", out value5) && value5.Type == JTokenType.Object)
+    if (endgame.TryGetValue("friend_recommend", out friendRecommend) && friendRecommend.Type == JTokenType.Object)
     {
       PRFriend friend = gameData.Friend;
-      foreach (KeyValuePair<string, JToken> item6 in value5.Value<JObject>())
+      foreach (KeyValuePair<string, JToken> recommended in friendRecommend.Value<JObject>())
       {
-        JObject jObject3 = item6.Value.ToObject<JObject>();
-        jObject3["uid"] = item6.Key;
-        friend.Init(jObject3, PRFriend.FTYPE.FRIEND);
+        JObject friendJson = recommended.Value.ToObject<JObject>();
+        friendJson["uid"] = recommended.Key;
+        friend.Init(friendJson, PRFriend.FTYPE.FRIEND);
         break;
       }
     }

@@ -248,13 +248,13 @@ public class PRTutorialScene : MonoBehaviour {
 
 			Dialog.SetActive (false);
 
-			var go1 = GameObject.Find ("tutorial_1_1_1");
-			if (go1 != null) {
-				Destroy (go1);
+			var tutorialObj = GameObject.Find ("tutorial_1_1_1");
+			if (tutorialObj != null) {
+				Destroy (tutorialObj);
 			}
-			go1 = GameObject.Find ("tutorial_white");
-			if (go1 != null) {
-				Destroy (go1);
+			tutorialObj = GameObject.Find ("tutorial_white");
+			if (tutorialObj != null) {
+				Destroy (tutorialObj);
 			}
 
 			// Input was switched off in step 20 while the card animation played; this turns it
@@ -564,11 +564,11 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 22: tutorial_step = 123; Dialog.SetActive (false); 
-			PRShowFriendCell[] x22 = FindObjectsOfType<PRShowFriendCell>(); 
+			PRShowFriendCell[] firstFriendCells = FindObjectsOfType<PRShowFriendCell>(); 
 
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x22[0].gameObject);   mask.AddMask(x22[0].transform.FindChild("imgBg").gameObject); 
+				mask.AddMask(firstFriendCells[0].gameObject);   mask.AddMask(firstFriendCells[0].transform.FindChild("imgBg").gameObject); 
 				mask.Invalidate();
 
 			break;
@@ -642,18 +642,18 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 30: tutorial_step = 31; Dialog.SetActive (false);
-				PRCardTableViewCell[] x30 = FindObjectsOfType<PRCardTableViewCell>();
+				PRCardTableViewCell[] decoCells = FindObjectsOfType<PRCardTableViewCell>();
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x30[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(x30[0].transform.FindChild("img/thumnail/Image").gameObject); 
-				mask.AddMask(x30[0].transform.FindChild("Btn").gameObject); 
+				mask.AddMask(decoCells[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(decoCells[0].transform.FindChild("img/thumnail/Image").gameObject); 
+				mask.AddMask(decoCells[0].transform.FindChild("Btn").gameObject); 
 				mask.Invalidate();
 			break;
 
 			case 31: tutorial_step = 32; Dialog.SetActive (false); 
-				GameObject x31 = GameObject.Find("PRCardDialog"); x31 = x31.transform.FindChild("Panel/Pan_CardInfo/Btn_Select").gameObject;
+				GameObject btnSelect = GameObject.Find("PRCardDialog"); btnSelect = btnSelect.transform.FindChild("Panel/Pan_CardInfo/Btn_Select").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x31);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnSelect);   mask.Invalidate(); 
 			break;
 
 			case 32: tutorial_step = 33; Dialog.SetActive (true); _DepthMaskLayer.SetEnable (false);
@@ -662,14 +662,14 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 33: tutorial_step = 134; Dialog.SetActive (false); 
-				GameObject x33 = GameObject.Find("PRCardDecoTableView"); 
+				GameObject stoneSmall = GameObject.Find("PRCardDecoTableView"); 
 				// The first decoration item is found through the path of its generated name
 				// "Content item at (0)", which depends on how the table view names its rows.
-				x33 = x33.transform.FindChild("Content/Content item at (0)").gameObject;
-				x33 = x33.transform.FindChild("Small").gameObject;
+				stoneSmall = stoneSmall.transform.FindChild("Content/Content item at (0)").gameObject;
+				stoneSmall = stoneSmall.transform.FindChild("Small").gameObject;
 				
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x33);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(stoneSmall);   mask.Invalidate(); 
 			break;
 
 			case 134: tutorial_step = 34; Dialog.SetActive (true); _DepthMaskLayer.SetEnable (false);
@@ -678,9 +678,9 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 34: tutorial_step = 35; Dialog.SetActive (false); 
-				GameObject x34 = GameObject.Find("PRCardDecoView"); x34 = x34.transform.FindChild("Pannel3/BtnDeco").gameObject;
+				GameObject btnDeco = GameObject.Find("PRCardDecoView"); btnDeco = btnDeco.transform.FindChild("Pannel3/BtnDeco").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x34);  mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnDeco);  mask.Invalidate(); 
 			break;
 				
 			case 35: tutorial_step = 137; Dialog.SetActive (false); _DepthMaskLayer.SetEnable (false);
@@ -697,17 +697,17 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 37: tutorial_step = 38; Dialog.SetActive (false); 
-				GameObject x37 = GameObject.Find("PRShowView"); x37 = x37.transform.FindChild("viewButton/btnNormal").gameObject;
+				GameObject btnNormal = GameObject.Find("PRShowView"); btnNormal = btnNormal.transform.FindChild("viewButton/btnNormal").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x37);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnNormal);   mask.Invalidate(); 
 			break;
 
 			case 38: tutorial_step = 140; Dialog.SetActive (false); 
-				PRShowCell[] x38 = FindObjectsOfType<PRShowCell>(); 
+				PRShowCell[] songCells = FindObjectsOfType<PRShowCell>(); 
 
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x38[0].gameObject);   mask.AddMask(x38[0].transform.FindChild("btnPlay").gameObject); 
+				mask.AddMask(songCells[0].gameObject);   mask.AddMask(songCells[0].transform.FindChild("btnPlay").gameObject); 
 				mask.Invalidate();
 			break;
 
@@ -717,11 +717,11 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 39: tutorial_step = 40; Dialog.SetActive (false); 
-				PRShowFriendCell[] x39 = FindObjectsOfType<PRShowFriendCell>(); 
+				PRShowFriendCell[] secondFriendCells = FindObjectsOfType<PRShowFriendCell>(); 
 
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x39[0].gameObject);   mask.AddMask(x39[0].transform.FindChild("imgBg").gameObject); 
+				mask.AddMask(secondFriendCells[0].gameObject);   mask.AddMask(secondFriendCells[0].transform.FindChild("imgBg").gameObject); 
 				mask.Invalidate();
 			break;
 
@@ -744,14 +744,14 @@ public class PRTutorialScene : MonoBehaviour {
 
 			case 143: tutorial_step = 42; _DepthMaskLayer.IgnoreDisable = false; Dialog.SetActive (false); 
 
-				GameObject ring42 = Instantiate( _DepthMaskLayer.Rings) as GameObject;
+				GameObject secondRing = Instantiate( _DepthMaskLayer.Rings) as GameObject;
 				
 				
-				ring42.transform.position = FindObjectsOfType<PRResultRewardCell>()[0].gameObject.transform.position;
-				ring42.transform.SetParent(UI.transform, true);
-				ring42.GetComponent<ParticleRenderer> ().material.renderQueue = ring42.GetComponent<ParticleRenderer> ().material.renderQueue + 50;
-				ring42.GetComponent<ParticleRenderer> ().sortingLayerName = "UI";
-				ring42.name = "tutorial_ring";
+				secondRing.transform.position = FindObjectsOfType<PRResultRewardCell>()[0].gameObject.transform.position;
+				secondRing.transform.SetParent(UI.transform, true);
+				secondRing.GetComponent<ParticleRenderer> ().material.renderQueue = secondRing.GetComponent<ParticleRenderer> ().material.renderQueue + 50;
+				secondRing.GetComponent<ParticleRenderer> ().sortingLayerName = "UI";
+				secondRing.name = "tutorial_ring";
 				StartCoroutine (dTimer.Start (1.5f, false, delegate(int repeatCount, dTimer runTimer) {		
 					eventSystem = FindObjectOfType<UnityEngine.EventSystems.EventSystem> ();
 					eventSystem.enabled = true;
@@ -772,18 +772,18 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 44: tutorial_step = 45; Dialog.SetActive (false); 
-				PRCardTableViewCell[] x44 = FindObjectsOfType<PRCardTableViewCell>();
+				PRCardTableViewCell[] petCells = FindObjectsOfType<PRCardTableViewCell>();
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x44[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(x44[0].transform.FindChild("img/thumnail/Image").gameObject); 
-				mask.AddMask(x44[0].transform.FindChild("Btn").gameObject); 
+				mask.AddMask(petCells[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(petCells[0].transform.FindChild("img/thumnail/Image").gameObject); 
+				mask.AddMask(petCells[0].transform.FindChild("Btn").gameObject); 
 				mask.Invalidate();
 			break;
 
 			case 45: tutorial_step = 46; Dialog.SetActive (false); 
-				GameObject x45 = GameObject.Find("PRCardDialog"); x45 = x45.transform.FindChild("Panel/Pan_PetInfo/Btn_Equip").gameObject;
+				GameObject btnEquip = GameObject.Find("PRCardDialog"); btnEquip = btnEquip.transform.FindChild("Panel/Pan_PetInfo/Btn_Equip").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x45);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnEquip);   mask.Invalidate(); 
 			break;
 
 			case 46: tutorial_step = 47; 
@@ -793,18 +793,18 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 47: tutorial_step = 48; Dialog.SetActive (false); 
-				PRCardTableViewCell[] x47 = FindObjectsOfType<PRCardTableViewCell>();
+				PRCardTableViewCell[] equipCells = FindObjectsOfType<PRCardTableViewCell>();
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x47[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(x47[0].transform.FindChild("img/thumnail/Image").gameObject); 
-				mask.AddMask(x47[0].transform.FindChild("Btn").gameObject); 
+				mask.AddMask(equipCells[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(equipCells[0].transform.FindChild("img/thumnail/Image").gameObject); 
+				mask.AddMask(equipCells[0].transform.FindChild("Btn").gameObject); 
 				mask.Invalidate();
 			break;
 
 			case 48: tutorial_step = 49; Dialog.SetActive (false); 
-				GameObject x48 = GameObject.Find("PRCardDialog"); x48 = x48.transform.FindChild("Panel/Pan_Equip/Btn_OK").gameObject;
+				GameObject btnEquipOk = GameObject.Find("PRCardDialog"); btnEquipOk = btnEquipOk.transform.FindChild("Panel/Pan_Equip/Btn_OK").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x48);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnEquipOk);   mask.Invalidate(); 
 			break;
 
 			case 49: tutorial_step = 50; _DepthMaskLayer.SetEnable (false);
@@ -823,24 +823,24 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 51: tutorial_step = 52; Dialog.SetActive (false); 
-				PRCardTableViewCell[] x51 = FindObjectsOfType<PRCardTableViewCell>();
+				PRCardTableViewCell[] petDecoCells = FindObjectsOfType<PRCardTableViewCell>();
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x51[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(x51[0].transform.FindChild("img/thumnail/Image").gameObject); 
-				mask.AddMask(x51[0].transform.FindChild("Btn").gameObject); 
+				mask.AddMask(petDecoCells[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(petDecoCells[0].transform.FindChild("img/thumnail/Image").gameObject); 
+				mask.AddMask(petDecoCells[0].transform.FindChild("Btn").gameObject); 
 				mask.Invalidate();
 			break;
 
 			case 52: tutorial_step = 53; Dialog.SetActive (false); 
-				GameObject x52 = GameObject.Find("PRCardDialog"); x52 = x52.transform.FindChild("Panel/Pan_PetInfo/Btn_Deco").gameObject;
+				GameObject btnPetDeco = GameObject.Find("PRCardDialog"); btnPetDeco = btnPetDeco.transform.FindChild("Panel/Pan_PetInfo/Btn_Deco").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x52);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnPetDeco);   mask.Invalidate(); 
 			break;
 
 			case 53: tutorial_step = 54; Dialog.SetActive (false); 
-				GameObject x53 = GameObject.Find("PRCardResultView"); x53 = x53.transform.FindChild("Pan_Sub/BtnDeco").gameObject;
+				GameObject btnDecoAgain = GameObject.Find("PRCardResultView"); btnDecoAgain = btnDecoAgain.transform.FindChild("Pan_Sub/BtnDeco").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x53);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnDecoAgain);   mask.Invalidate(); 
 			break;
 
 			case 54: tutorial_step = 55; Dialog.SetActive (false); _DepthMaskLayer.SetEnable (false);
@@ -854,17 +854,17 @@ public class PRTutorialScene : MonoBehaviour {
 				_DepthMaskLayer.SetEnable (true);
 				_DepthMaskLayer.IgnoreDisable = false;
 
-				GameObject x562 = GameObject.Find("btnBack"); 
+				GameObject firstBack = GameObject.Find("btnBack"); 
 				_DepthMaskLayer.SetEnable (true); 
-				mask.Clear(); mask.AddMask(x562); 
+				mask.Clear(); mask.AddMask(firstBack); 
 				mask.Invalidate();
 			break;
 
 			case 57: tutorial_step = 158; Dialog.SetActive (false); 
 				_DepthMaskLayer.SetEnable (true); 
-				GameObject x573 = GameObject.Find("btnBack"); 
+				GameObject secondBack = GameObject.Find("btnBack"); 
 				_DepthMaskLayer.SetEnable (true); 
-				mask.Clear(); mask.AddMask(x573); 
+				mask.Clear(); mask.AddMask(secondBack); 
 				mask.Invalidate();
 			break;
 			case 158: tutorial_step = 159; Dialog.SetActive (true); _DepthMaskLayer.SetEnable (false);
@@ -876,11 +876,11 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 58: tutorial_step = 59; Dialog.SetActive (false); _DepthMaskLayer.SetEnable (true);
-				PRCardTableViewCell[] x58 = FindObjectsOfType<PRCardTableViewCell>();
+				PRCardTableViewCell[] evolveCells = FindObjectsOfType<PRCardTableViewCell>();
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x58[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(x58[0].transform.FindChild("img/thumnail/Image").gameObject); 
-				mask.AddMask(x58[0].transform.FindChild("Btn").gameObject); 
+				mask.AddMask(evolveCells[0].transform.FindChild("img/thumnail").gameObject);   mask.AddMask(evolveCells[0].transform.FindChild("img/thumnail/Image").gameObject); 
+				mask.AddMask(evolveCells[0].transform.FindChild("Btn").gameObject); 
 				mask.Invalidate();
 			break;
 
@@ -889,9 +889,9 @@ public class PRTutorialScene : MonoBehaviour {
 			break;
 
 			case 60: tutorial_step = 61; Dialog.SetActive (false); _DepthMaskLayer.SetEnable (true);
-				GameObject x60 = GameObject.Find("PRCardEvolvePopup"); x60 = x60.transform.FindChild("Panel/BtnOk").gameObject;
+				GameObject btnEvolve = GameObject.Find("PRCardEvolvePopup"); btnEvolve = btnEvolve.transform.FindChild("Panel/BtnOk").gameObject;
 				_DepthMaskLayer.SetEnable (true);
-				mask.Clear();  mask.AddMask(x60);   mask.Invalidate(); 
+				mask.Clear();  mask.AddMask(btnEvolve);   mask.Invalidate(); 
 
 			break;
 
@@ -905,10 +905,10 @@ public class PRTutorialScene : MonoBehaviour {
 
 			case 64: tutorial_step = 65; Dialog.SetActive (false); 
 				_DepthMaskLayer.SetEnable (true);
-				PRRecruitCell[] x64 = FindObjectsOfType<PRRecruitCell>();
+				PRRecruitCell[] recruitCells = FindObjectsOfType<PRRecruitCell>();
 				_DepthMaskLayer.SetEnable (true);
 				mask.Clear();
-				mask.AddMask(x64[0].transform.FindChild("Button-One").gameObject); 
+				mask.AddMask(recruitCells[0].transform.FindChild("Button-One").gameObject); 
 				mask.Invalidate();
 			break;
 
