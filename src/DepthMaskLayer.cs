@@ -183,8 +183,8 @@ public class DepthMaskLayer : MonoBehaviour {
 		{
 			for( int i = 0 ; i < MaskObject.Count ; i++ )
 			{
-				GameObject from = MaskObject[i] as GameObject;
-				GameObject to = CopyObject[i] as GameObject;
+				GameObject from = MaskObject[i];
+				GameObject to = CopyObject[i];
 			
 				to.transform.position = new Vector3(from.transform.position.x,from.transform.position.y, from.transform.position.z+0.5f);
 			}
@@ -243,9 +243,7 @@ public class DepthMaskLayer : MonoBehaviour {
 	{
 		for( int i = 0 ; i < transform.childCount ; i++ )
 		{
-			GameObject obj = transform.GetChild(i).gameObject;
-			
-			obj.SetActive(isEnable);
+			transform.GetChild(i).gameObject.SetActive(isEnable);
 		}
 	}
 	

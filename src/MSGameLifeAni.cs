@@ -48,32 +48,32 @@ public class MSGameLifeAni : MonoBehaviour {
 		}
 
 		// Target fill ratio; for example, 30 of 100 life gives 0.3.
-		float val1	 = curLifeVal / maxLife;
+		float targetFill	 = curLifeVal / maxLife;
 		float lastVal = _lifeImage.fillAmount;
 
-		if(val1 < lastVal)
+		if(targetFill < lastVal)
 		{
 			_lifeTxt.text = "Life : " + MSGameScript.Instance.msGameValueStoreData.Life;
 			// The step is clamped so the bar never overshoots the target, whichever direction it
 			// moves.
 			_lifeImage.fillAmount -= 0.005f;
-			if(val1 > _lifeImage.fillAmount)
+			if(targetFill > _lifeImage.fillAmount)
 			{
-				_lifeImage.fillAmount = val1;
+				_lifeImage.fillAmount = targetFill;
 			}
 		}
-		else if(val1 > lastVal)
+		else if(targetFill > lastVal)
 		{
 			_lifeTxt.text = "Life : " + MSGameScript.Instance.msGameValueStoreData.Life;
 			_lifeImage.fillAmount += 0.005f;
-			if(val1 < _lifeImage.fillAmount)
+			if(targetFill < _lifeImage.fillAmount)
 			{
-				_lifeImage.fillAmount = val1;
+				_lifeImage.fillAmount = targetFill;
 			}
 		}
 		else
 		{
-			_lifeImage.fillAmount = val1;
+			_lifeImage.fillAmount = targetFill;
 		}
 	}
 	void OnDestroy(){

@@ -1126,10 +1126,10 @@ public class MSGameScript : MonoBehaviour
                                 card[i].Status[k].Brand + " Score : " + card[i].Status[k].Value + "\n";
                 }
             }
-            string debugStr2 = string.Empty;
+            string frDebugStr = string.Empty;
             for (int i = 0; i < frCard.Status.Count; i++)
             {
-                debugStr2 += "frCardUID :" + frCard.UserID + "[frCard] :  Brand : " + frCard.Status[i].Brand +
+                frDebugStr += "frCardUID :" + frCard.UserID + "[frCard] :  Brand : " + frCard.Status[i].Brand +
                              " Score : " + frCard.Status[i].Value;
             }
             initScoreCalculateVal();
@@ -1142,8 +1142,7 @@ public class MSGameScript : MonoBehaviour
                 case Skill.Group.BOOST_COUNT:
                 case Skill.Group.BOOST_TIME:
                     {
-                        string boostVal = card[0].Skill.EffectMultiply.ToString(".0");
-                        addJudgeDataObj(boostVal);
+                        addJudgeDataObj(card[0].Skill.EffectMultiply.ToString(".0"));
                     }
                     break;
                 default:
@@ -1156,8 +1155,7 @@ public class MSGameScript : MonoBehaviour
                 case Skill.Group.BOOST_COUNT:
                 case Skill.Group.BOOST_TIME:
                     {
-                        string boostVal = frCard.Skill.EffectMultiply.ToString(".0");
-                        addJudgeDataObj(boostVal);
+                        addJudgeDataObj(frCard.Skill.EffectMultiply.ToString(".0"));
                     }
                     break;
                 default:
@@ -1373,11 +1371,9 @@ public class MSGameScript : MonoBehaviour
     /// </summary>
     JudgeCount searchJudgeDataObj(string dataObjName)
     {
-        string boostVal = dataObjName;
-
         for (int i = 0; i < msGameValueStoreData.JudgeCntList.Count; i++)
         {
-            if (msGameValueStoreData.JudgeCntList[i].name == boostVal)
+            if (msGameValueStoreData.JudgeCntList[i].name == dataObjName)
             {
                 return msGameValueStoreData.JudgeCntList[i];
             }
@@ -1503,22 +1499,22 @@ public class MSGameScript : MonoBehaviour
         {
             totalCardStat += EachBrandStat[i];
 
-            string tmpStr;
+            string brandName;
 
             switch (i)
             {
-                case (int)PR.Brand.COOL - 1: tmpStr = "COOL"; break;
-                case (int)PR.Brand.ETHNIC - 1: tmpStr = "ETHNIC"; break;
-                case (int)PR.Brand.FEMININ - 1: tmpStr = "FEMINEN"; break;
-                case (int)PR.Brand.LOVELY - 1: tmpStr = "LOVELY"; break;
-                case (int)PR.Brand.POP - 1: tmpStr = "POP"; break;
-                case (int)PR.Brand.SEXY - 1: tmpStr = "SEXY"; break;
-                case (int)PR.Brand.STAR - 1: tmpStr = "STAR"; break;
+                case (int)PR.Brand.COOL - 1: brandName = "COOL"; break;
+                case (int)PR.Brand.ETHNIC - 1: brandName = "ETHNIC"; break;
+                case (int)PR.Brand.FEMININ - 1: brandName = "FEMINEN"; break;
+                case (int)PR.Brand.LOVELY - 1: brandName = "LOVELY"; break;
+                case (int)PR.Brand.POP - 1: brandName = "POP"; break;
+                case (int)PR.Brand.SEXY - 1: brandName = "SEXY"; break;
+                case (int)PR.Brand.STAR - 1: brandName = "STAR"; break;
                 default:
-                    tmpStr = string.Empty;
+                    brandName = string.Empty;
                     break;
             }
-            debugStr += "BRAND : " + tmpStr + " EachBrandCardStat : " + EachBrandStat[i] + "\n";
+            debugStr += "BRAND : " + brandName + " EachBrandCardStat : " + EachBrandStat[i] + "\n";
         }
 
         // NotMatchScore uses 1% of the total stat across all brands. A total of 5000 gives 50,
@@ -1529,17 +1525,17 @@ public class MSGameScript : MonoBehaviour
 
         for (int i = 0; i < 7; i++)
         {
-            string tmpStr;
+            string brandName;
             switch (i)
             {
-                case (int)PR.Brand.COOL - 1: tmpStr = "COOL"; break;
-                case (int)PR.Brand.ETHNIC - 1: tmpStr = "ETHNIC"; break;
-                case (int)PR.Brand.FEMININ - 1: tmpStr = "FEMINEN"; break;
-                case (int)PR.Brand.LOVELY - 1: tmpStr = "LOVELY"; break;
-                case (int)PR.Brand.POP - 1: tmpStr = "POP"; break;
-                case (int)PR.Brand.SEXY - 1: tmpStr = "SEXY"; break;
-                case (int)PR.Brand.STAR - 1: tmpStr = "STAR"; break;
-                default: tmpStr = string.Empty;
+                case (int)PR.Brand.COOL - 1: brandName = "COOL"; break;
+                case (int)PR.Brand.ETHNIC - 1: brandName = "ETHNIC"; break;
+                case (int)PR.Brand.FEMININ - 1: brandName = "FEMINEN"; break;
+                case (int)PR.Brand.LOVELY - 1: brandName = "LOVELY"; break;
+                case (int)PR.Brand.POP - 1: brandName = "POP"; break;
+                case (int)PR.Brand.SEXY - 1: brandName = "SEXY"; break;
+                case (int)PR.Brand.STAR - 1: brandName = "STAR"; break;
+                default: brandName = string.Empty;
                     break;
             }
             // Per-brand scores are floored once here. calcScore floors again after applying the
@@ -1571,8 +1567,8 @@ public class MSGameScript : MonoBehaviour
                             {
                                 // Effects start two groups past the last destroyed note. The notes
                                 // closest to the judge line are left unchanged.
-                                int lastDestroyNoteIdx2 = lastDestroyNoteIdx + 2;
-                                int destroyIndex = lastDestroyNoteIdx2 + SkillQueue.ApplyCount;
+                                int applyStartIdx = lastDestroyNoteIdx + 2;
+                                int destroyIndex = applyStartIdx + SkillQueue.ApplyCount;
 
                                 // ApplyCount is clamped to the end of the song.
                                 if (destroyIndex > _notes.Count)
@@ -1581,7 +1577,7 @@ public class MSGameScript : MonoBehaviour
                                 }
 
                                 // Note Attribute Change
-                                for (int i = lastDestroyNoteIdx2; i < destroyIndex; i++)
+                                for (int i = applyStartIdx; i < destroyIndex; i++)
                                 {
                                     // lastDestroyNoteIdx starts at -1, but + 2 makes the start at
                                     // least 1 for a non-negative value. This guard only matters if
@@ -1604,25 +1600,20 @@ public class MSGameScript : MonoBehaviour
 
                                 // Change Already Generated
                                 destroyIndex = lastGenerateNoteIdx;
-                                for (int i = lastDestroyNoteIdx2; i < destroyIndex; i++)
+                                for (int i = applyStartIdx; i < destroyIndex; i++)
                                 {
-                                    int targetBrand = SkillQueue.TargetBrand;
-                                    if (targetBrand == 0)
+                                    if (SkillQueue.TargetBrand == 0)
                                     {
                                         // Relies on _noteObj[i] belonging to note group i, which
                                         // AddNote keeps in step.
-                                        GameObject noteObj2 = _noteObj[i];
-                                        MSNoteComponent noteComp = noteObj2.GetComponent<MSNoteComponent>();
-                                        noteComp.changeNoteData(_notes[i]);
+                                        _noteObj[i].GetComponent<MSNoteComponent>().changeNoteData(_notes[i]);
 
                                     }
                                     else if (SkillQueue.TargetBrand != 0)
                                     {
                                         if (SkillQueue.TargetBrand == (int)_notes[i][0].NoteBrand)
                                         {
-                                            GameObject noteObj2 = _noteObj[i];
-                                            MSNoteComponent noteComp = noteObj2.GetComponent<MSNoteComponent>();
-                                            noteComp.changeNoteData(_notes[i]);
+                                            _noteObj[i].GetComponent<MSNoteComponent>().changeNoteData(_notes[i]);
                                         }
                                     }
                                 }
@@ -1630,15 +1621,15 @@ public class MSGameScript : MonoBehaviour
                             break;
                         case Skill.Group.BOOST_COUNT:
                             {
-                                int lastDestroyNoteIdx2 = lastDestroyNoteIdx + 2;
-                                int destroyIndex = lastDestroyNoteIdx2 + SkillQueue.ApplyCount;
+                                int applyStartIdx = lastDestroyNoteIdx + 2;
+                                int destroyIndex = applyStartIdx + SkillQueue.ApplyCount;
                                 if (destroyIndex > _notes.Count)
                                 {
                                     destroyIndex = _notes.Count;
                                 }
 
                                 // Note Attribute Change
-                                for (int i = lastDestroyNoteIdx2; i < destroyIndex; i++)
+                                for (int i = applyStartIdx; i < destroyIndex; i++)
                                 {
                                     if (i < 0)
                                     {
@@ -1647,21 +1638,20 @@ public class MSGameScript : MonoBehaviour
                                     // BOOST_COUNT and HEAL_COUNT only change how the notes are
                                     // animated. Score and life effects come from the active skill
                                     // in onSuccessJudge.
-                                    MSNote.skillAniStatus tmpStatus = MSNote.skillAniStatus.BOOST;
+                                    MSNote.skillAniStatus aniStatus = MSNote.skillAniStatus.BOOST;
                                     for (int j = 0; j < _notes[i].Count; j++)
                                     {
 
-                                        int targetBrand = SkillQueue.TargetBrand;
-                                        if (targetBrand == 0)
+                                        if (SkillQueue.TargetBrand == 0)
                                         {
-                                            _notes[i][j].SkillAniStatus = tmpStatus;
+                                            _notes[i][j].SkillAniStatus = aniStatus;
 
                                         }
                                         else if (SkillQueue.TargetBrand != 0)
                                         {
                                             if (SkillQueue.TargetBrand == (int)_notes[i][j].NoteBrand)
                                             {
-                                                _notes[i][j].SkillAniStatus = tmpStatus;
+                                                _notes[i][j].SkillAniStatus = aniStatus;
                                             }
                                         }
                                     }
@@ -1670,34 +1660,33 @@ public class MSGameScript : MonoBehaviour
                             break;
                         case Skill.Group.HEAL_COUNT:
                             {
-                                int lastDestroyNoteIdx2 = lastDestroyNoteIdx + 2;
-                                int destroyIndex = lastDestroyNoteIdx2 + SkillQueue.ApplyCount;
+                                int applyStartIdx = lastDestroyNoteIdx + 2;
+                                int destroyIndex = applyStartIdx + SkillQueue.ApplyCount;
                                 if (destroyIndex > _notes.Count)
                                 {
                                     destroyIndex = _notes.Count;
                                 }
                                 // Note Attribute Change
-                                for (int i = lastDestroyNoteIdx2; i < destroyIndex; i++)
+                                for (int i = applyStartIdx; i < destroyIndex; i++)
                                 {
                                     if (i < 0)
                                     {
                                         continue;
                                     }
-                                    MSNote.skillAniStatus tmpStatus = MSNote.skillAniStatus.HEAL;
+                                    MSNote.skillAniStatus aniStatus = MSNote.skillAniStatus.HEAL;
                                     for (int j = 0; j < _notes[i].Count; j++)
                                     {
 
-                                        int targetBrand = SkillQueue.TargetBrand;
-                                        if (targetBrand == 0)
+                                        if (SkillQueue.TargetBrand == 0)
                                         {
-                                            _notes[i][j].SkillAniStatus = tmpStatus;
+                                            _notes[i][j].SkillAniStatus = aniStatus;
 
                                         }
                                         else if (SkillQueue.TargetBrand != 0)
                                         {
                                             if (SkillQueue.TargetBrand == (int)_notes[i][j].NoteBrand)
                                             {
-                                                _notes[i][j].SkillAniStatus = tmpStatus;
+                                                _notes[i][j].SkillAniStatus = aniStatus;
                                             }
                                         }
                                     }
@@ -1788,9 +1777,7 @@ public class MSGameScript : MonoBehaviour
                     // short of the last spawned note object.
                     for (int i = startSkillGenerateIdx; i < _noteObj.Count - 1; i++)
                     {
-                        GameObject _noteObj = this._noteObj[i];
-                        MSNoteComponent _noteComp = _noteObj.GetComponent<MSNoteComponent>();
-                        _noteComp.refreshNoteColor();
+                        this._noteObj[i].GetComponent<MSNoteComponent>().refreshNoteColor();
                     }
                 }
                 // Dequeueing only once the skill is OFF keeps the queue head stable for the whole
@@ -2637,12 +2624,12 @@ public class MSGameScript : MonoBehaviour
 
         ArrayList al = touchPath[index];
         int alLastIndex = al.Count - 1;
-        int tmpLogT = (int)al[alLastIndex];
+        int lastLane = (int)al[alLastIndex];
         // Judging runs only when the finger enters a lane different from its last one. Staying
         // inside a lane while moving therefore never judges twice.
-        if (tmpLogT != touchPos)
+        if (lastLane != touchPos)
         {
-            if (tmpLogT == -1)
+            if (lastLane == -1)
             {
                 touchPath[index].RemoveAt(alLastIndex);
             }
@@ -2673,8 +2660,8 @@ public class MSGameScript : MonoBehaviour
                 ArrayList al = keyValue.Value;
 
                 int alLastIndex = al.Count - 1;
-                int tmpLogT = (int)al[alLastIndex];
-                switch (tmpLogT)
+                int lastLane = (int)al[alLastIndex];
+                switch (lastLane)
                 {
                     case 1:
                         this.isLineTouch[0] = true;
@@ -2744,8 +2731,8 @@ public class MSGameScript : MonoBehaviour
          */
         ArrayList al = touchPath[index];
         int alLastIndex = al.Count - 1;
-        int tmpLogT = (int)al[alLastIndex];
-        if (tmpLogT == index)
+        int lastLane = (int)al[alLastIndex];
+        if (lastLane == index)
         {
             return true;
         }
@@ -2766,8 +2753,8 @@ public class MSGameScript : MonoBehaviour
          */
         al = touchPath[index];
         alLastIndex = al.Count - 1;
-        tmpLogT = (int)al[alLastIndex];
-        if (tmpLogT == -1)
+        lastLane = (int)al[alLastIndex];
+        if (lastLane == -1)
         {
             return true;
         }
@@ -2801,8 +2788,8 @@ public class MSGameScript : MonoBehaviour
 
         // Notes whose end time is earlier than this are treated as already past. With duration
         // 10.0 the window is 9.725 to 10.275.
-        float notCheckEndTime = 0 + (selTime - 0.275f);
-        float notCheckStartTime = selTime + 0.275f;
+        float notCheckEndTime = 0 + (selTime - GameConst.PLAYSCORE_GOOD_LIMIT);
+        float notCheckStartTime = selTime + GameConst.PLAYSCORE_GOOD_LIMIT;
 
         /// <summary>
         /// 확인된 노트부터 다음노트까지 확인하기 위해서
@@ -2857,13 +2844,13 @@ public class MSGameScript : MonoBehaviour
                             break;
                         }
                     }
-                    float tmpStartTime = m.StartTime;
+                    float noteStartTime = m.StartTime;
 
-                    float result = abs(tmpStartTime, selTime);
+                    float result = abs(noteStartTime, selTime);
 
                     // The note must be within 0.275 s of now and in the lane the finger is
                     // currently on. Lanes are 1 to 3, matching addTouchPoint.
-                    if (result < 0.275f && m.Position == position)
+                    if (result < GameConst.PLAYSCORE_GOOD_LIMIT && m.Position == position)
                     {
                         // A single-element group is a tap note and is scored at once. Longer
                         // groups are holds and only enter TOUCHING here.
@@ -2911,15 +2898,15 @@ public class MSGameScript : MonoBehaviour
                     #region
                     if (m.CurrentCategory == MSNote.eCategory.END)
                     {
-                        float tmpStartTime = m.StartTime;
+                        float noteStartTime = m.StartTime;
 
-                        float result = abs(tmpStartTime, selTime);
+                        float result = abs(noteStartTime, selTime);
 
                         // The END of a hold succeeds in two ways. The finger can be released
                         // within the window on its lane, or the finger can still be on the lane
                         // once the end time has passed.
-                        if ((result < 0.275f && m.Position == position && phase == TouchPhase.Ended)
-                            || (selTime >= tmpStartTime && m.Position == position && phase == TouchPhase.Moved))
+                        if ((result < GameConst.PLAYSCORE_GOOD_LIMIT && m.Position == position && phase == TouchPhase.Ended)
+                            || (selTime >= noteStartTime && m.Position == position && phase == TouchPhase.Moved))
                         {
                             SuccessAdjudge(ms, result, false);
                             checkNextLoop = true;
@@ -2927,7 +2914,7 @@ public class MSGameScript : MonoBehaviour
                         }
                         // Reaching the END step outside the window fails the whole group. This
                         // also applies to a release that comes too early.
-                        if (result >= 0.275f)
+                        if (result >= GameConst.PLAYSCORE_GOOD_LIMIT)
                         {
                             FailAdjudge(ms);
                             checkNextLoop = true;
@@ -2936,14 +2923,14 @@ public class MSGameScript : MonoBehaviour
                     }
                     else
                     {
-                        float tmpStartTime = m.StartTime;
+                        float noteStartTime = m.StartTime;
 
-                        float result = abs(tmpStartTime, selTime);
+                        float result = abs(noteStartTime, selTime);
 
                         // Intermediate steps use a 1.5x wider window (about 0.41 s). Every step up
                         // to this one is then marked TOUCHED, which findNoteLastPos treats as
                         // still in play.
-                        if (result <= 0.275f * 1.5f)
+                        if (result <= GameConst.PLAYSCORE_GOOD_LIMIT * 1.5f)
                         {
                             for (int k = j; k >= 0; k--)
                             {
@@ -3177,8 +3164,8 @@ public class MSGameScript : MonoBehaviour
             }
 
             boostVal = "boost_" + boostTime.ToString(".0");
-            Skill tmpSkill = PRCardSkillManager.Instance.ActiveSkill;
-            if (tmpSkill.Type == Skill.Group.HEAL_COUNT || tmpSkill.Type == Skill.Group.HEAL_TIME)
+            Skill activeSkill = PRCardSkillManager.Instance.ActiveSkill;
+            if (activeSkill.Type == Skill.Group.HEAL_COUNT || activeSkill.Type == Skill.Group.HEAL_TIME)
             {
                 // Heal skills restore one life per hit, capped at MaxLife.
                 if (msGameValueStoreData.Life < msGameValueStoreData.MaxLife)
@@ -3207,7 +3194,7 @@ public class MSGameScript : MonoBehaviour
             msGameValueStoreData.CountPerfect++;
             // The score adds (int)(boost * calcScore). With EachScore 32, a PERFECT at boost 1.5
             // adds (int)(1.5 * 32) = 48.
-            msGameValueStoreData.Score += (int)(boostTime * calcScore(1.0f, curNoteType));
+            msGameValueStoreData.Score += (int)(boostTime * calcScore(GameConst.JDG_PERFECT_VAL, curNoteType));
             setJudgeCount(JudgeType.JT_PERFECT, boostVal, curNoteType);
         }
         else if (selTime < GOOD_TIME)
@@ -3222,7 +3209,7 @@ public class MSGameScript : MonoBehaviour
             msGameValueStoreData.CountGreat++;
             // A GREAT is worth 85% of the brand score, floored in calcScore. With 32 that is
             // floor(27.2) = 27, and at boost 1.5 it is (int)40.5 = 40.
-            msGameValueStoreData.Score += (int)(boostTime * calcScore(0.85f, curNoteType));
+            msGameValueStoreData.Score += (int)(boostTime * calcScore(GameConst.JDG_GREAT_VAL, curNoteType));
             setJudgeCount(JudgeType.JT_GREAT, boostVal, curNoteType);
         }
         else
@@ -3236,7 +3223,7 @@ public class MSGameScript : MonoBehaviour
             curJudgeType = JudgeType.JT_GOOD;
             msGameValueStoreData.CountGood++;
             // A GOOD is worth 70% of the brand score. With 32 that is floor(22.4) = 22.
-            msGameValueStoreData.Score += (int)(boostTime * calcScore(0.7f, curNoteType));
+            msGameValueStoreData.Score += (int)(boostTime * calcScore(GameConst.JDG_GOOD_VAL, curNoteType));
             setJudgeCount(JudgeType.JT_GOOD, boostVal, curNoteType);
         }
         #endregion
@@ -3304,13 +3291,11 @@ public class MSGameScript : MonoBehaviour
                     // share of EachScore. It is not scaled by judgeVal.
                     if (EachBrandStat[coolIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[coolIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[coolIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3319,13 +3304,11 @@ public class MSGameScript : MonoBehaviour
                     int ethnicIdx = (int)Brand.ETHNIC - 1;
                     if (EachBrandStat[ethnicIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[ethnicIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[ethnicIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3334,13 +3317,11 @@ public class MSGameScript : MonoBehaviour
                     int feminineIdx = (int)Brand.FEMININ - 1;
                     if (EachBrandStat[feminineIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[feminineIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[feminineIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3349,13 +3330,11 @@ public class MSGameScript : MonoBehaviour
                     int lovelyIdx = (int)Brand.LOVELY - 1;
                     if (EachBrandStat[lovelyIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[lovelyIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[lovelyIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3364,13 +3343,11 @@ public class MSGameScript : MonoBehaviour
                     int popIdx = (int)Brand.POP - 1;
                     if (EachBrandStat[popIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[popIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[popIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3379,13 +3356,11 @@ public class MSGameScript : MonoBehaviour
                     int sexyIdx = (int)Brand.SEXY - 1;
                     if (EachBrandStat[sexyIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[sexyIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[sexyIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3394,13 +3369,11 @@ public class MSGameScript : MonoBehaviour
                     int starIdx = (int)Brand.STAR - 1;
                     if (EachBrandStat[starIdx] == 0.0f)
                     {
-                        float result = (NotMatchScore);
-                        resultScore += result;
+                        resultScore += NotMatchScore;
                     }
                     else
                     {
-                        float result = Mathf.Floor(EachScore[starIdx] * judgeVal);
-                        resultScore += result;
+                        resultScore += Mathf.Floor(EachScore[starIdx] * judgeVal);
                     }
                 }
                 break;
@@ -3419,7 +3392,7 @@ public class MSGameScript : MonoBehaviour
     {
         //제곱근 부분에서 -부분은 최고레벨에 맞게 조정
         //제곱근의 앞부분 0.3곱해주는거 최대 스페셜
-        float resultVal = (float)((cardStat * 0.3f) * (((-250) / Mathf.Sqrt(cardStat * 0.3f + 250f)) + (66)) / 510f);
+        float resultVal = (cardStat * 0.3f) * (((-250) / Mathf.Sqrt(cardStat * 0.3f + 250f)) + (66)) / 510f;
 
         // Negative stats are returned unchanged instead of passing through the formula.
         if (cardStat < 0.0f)

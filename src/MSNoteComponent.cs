@@ -24,10 +24,10 @@ public class MSNoteComponent : MonoBehaviour
 		holder.transform.SetParent(parent.transform);
 		holder.transform.localScale = Vector3.one;
 
-		MSNoteComponent temp = holder.AddComponent<MSNoteComponent>();
-		temp._note = note;
-		temp.noteIndex = idx;
-		temp._isNoteColorChange = false;
+		MSNoteComponent noteComp = holder.AddComponent<MSNoteComponent>();
+		noteComp._note = note;
+		noteComp.noteIndex = idx;
+		noteComp._isNoteColorChange = false;
 
 
 		return holder;
@@ -435,8 +435,7 @@ public class MSNoteComponent : MonoBehaviour
                         // Once play passes the first note, the mid piece's centre follows the song
                         // time, so together with the group's own motion it stays anchored at the
                         // hit line while it shrinks.
-                        float tempPos = (currentDuration - _note[0].StartTime) > 0 ? currentDuration - _note[0].StartTime : 0;
-                        tempYpos = tempPos;
+                        tempYpos = (currentDuration - _note[0].StartTime) > 0 ? currentDuration - _note[0].StartTime : 0;
 
                         tempYpos += tempMidDuraiton / 2f;
                         tempYpos = getYPos(tempYpos);
@@ -506,7 +505,7 @@ public class MSNoteComponent : MonoBehaviour
 		float removeTime = _note[_note.Count - 1].EndTime;
 
 		// endNote last destory
-		if(MSGameScript.Instance.duration > removeTime + 0.275f + 0.1f)
+		if(MSGameScript.Instance.duration > removeTime + GameConst.PLAYSCORE_GOOD_LIMIT + 0.1f)
 		{
 			// lastDestroyNoteIdx only ever grows, so groups destroyed out of order cannot lower
 			// it.
@@ -538,15 +537,15 @@ public class MSNoteComponent : MonoBehaviour
 			return;
 		}
 		
-		PRDeck.Skill skillTemp = PRCardSkillManager.Instance.ActiveSkill;
-		if(skillTemp == null) return;
+		PRDeck.Skill activeSkill = PRCardSkillManager.Instance.ActiveSkill;
+		if(activeSkill == null) return;
 		
-		if(skillTemp.Type == PRDeck.Skill.Group.CHANGE_TIME){
-			int targetBrand = skillTemp.TargetBrand;
+		if(activeSkill.Type == PRDeck.Skill.Group.CHANGE_TIME){
+			int targetBrand = activeSkill.TargetBrand;
 			// A TargetBrand of 0 lets the skill recolour every group whose brand differs from
 			// EffectBrand; any other value limits it to groups whose first note has that brand.
-			if(targetBrand == 0 && skillTemp.EffectBrand != _note[0].NoteBrand){
-				PR.Brand effBrand = skillTemp.EffectBrand;
+			if(targetBrand == 0 && activeSkill.EffectBrand != _note[0].NoteBrand){
+				PR.Brand effBrand = activeSkill.EffectBrand;
 				for(int i = _noteObjList.Count-1; i>=0; i--)
 				{
 					MSNote note = _note[i];
@@ -561,8 +560,8 @@ public class MSNoteComponent : MonoBehaviour
 						}
 					}
 				}		
-			} else if (targetBrand != 0 && skillTemp.EffectBrand != _note[0].NoteBrand && skillTemp.TargetBrand == (int)_note[0].NoteBrand){
-				PR.Brand effBrand = skillTemp.EffectBrand;
+			} else if (targetBrand != 0 && activeSkill.EffectBrand != _note[0].NoteBrand && activeSkill.TargetBrand == (int)_note[0].NoteBrand){
+				PR.Brand effBrand = activeSkill.EffectBrand;
 				for(int i = _noteObjList.Count-1; i>=0; i--)
 				{
 					MSNote note = _note[i];
@@ -780,7 +779,7 @@ public class MSNoteComponent : MonoBehaviour
 			case MSNote.eNoteStatus.NORMAL:
 				// An untouched piece reports a miss for the whole group on each frame, starting
 				// 0.275 seconds after its end time.
-				if(MSGameScript.Instance.duration > (piece.EndTime + 0.275f))
+				if(MSGameScript.Instance.duration > (piece.EndTime + GameConst.PLAYSCORE_GOOD_LIMIT))
 				{
 					comp.FailAdjudge();
 				}

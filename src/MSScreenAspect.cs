@@ -21,7 +21,6 @@ public class MSScreenAspect : MonoBehaviour {
 	{
 		float target_deviceAspectRatio = 800.0f/1200.0f;
 
-		Camera cam = this.GetComponent<Camera>();
-		cam.aspect  = target_deviceAspectRatio;		
+		this.GetComponent<Camera>().aspect  = target_deviceAspectRatio;		
 	}
 }

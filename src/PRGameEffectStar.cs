@@ -35,8 +35,7 @@ public class PRGameEffectStar : MonoBehaviour
 			// local space.
 			star.transform.parent = gameObject.transform;
 			
-			PRGameBeamSide bs = star.AddComponent<PRGameBeamSide> ();
-            bs.Immediately = true;
+			star.AddComponent<PRGameBeamSide> ().Immediately = true;
 
             float halfX = RandomRect.sizeDelta.x / 2;
 			float halfY = RandomRect.sizeDelta.y / 2;

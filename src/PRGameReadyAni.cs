@@ -54,7 +54,7 @@ public class PRGameReadyAni : MonoBehaviour {
 			EffectParticle1.Play();
 
 			//ready sound 추가 0.2초 딜레이
-			StartCoroutine(dTimer.Start(0.2f, false, (repeatCount2, runTimer2) =>  
+			StartCoroutine(dTimer.Start(0.2f, false, (repeatCount, runTimer) =>  
 			                            { 
 
 				audio.PlayOneShot(readySound, 0.3f);
@@ -81,7 +81,7 @@ public class PRGameReadyAni : MonoBehaviour {
 
 		// Sound status becomes PLAY 1.4 seconds after the rail lands, unless the game was paused
 		// in the meantime.
-		StartCoroutine(dTimer.Start(1.4f, false, (repeatCount2, runTimer2) =>  
+		StartCoroutine(dTimer.Start(1.4f, false, (repeatCount, runTimer) =>  
 		{ 
 			EffectParticle2.gameObject.SetActive(false);
 			EffectParticle2.Stop();

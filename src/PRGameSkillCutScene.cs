@@ -14,7 +14,7 @@ public class PRGameSkillCutScene : MonoBehaviour {
 	/// </summary>
 	private float move_Time_In 	= 0.4f;
 	private float move_Time_Out 	= 0.4f;
-	private float angleY_Amount2 	= 12.0f;
+	private float angleY_Tilt 	= 12.0f;
 	private float railOutTime 	= 0.6f;
 	private float railInTime 		= 0.6f;
 
@@ -28,7 +28,7 @@ public class PRGameSkillCutScene : MonoBehaviour {
 	private float move_Delay_In;
 	private float move_Delay_Out;
 
-	private float angleY_Amount1 = 0.0f;
+	private float angleY_Rest = 0.0f;
 	private List<clsRotObj> rotObj;
 	
 	public cutSceneStatus	curCutSceneAniStatus;
@@ -230,7 +230,7 @@ public class PRGameSkillCutScene : MonoBehaviour {
 		dValueTo valueTo = railObj.GetComponent<dValueTo> ();
 		if (valueTo != null)
 		{
-			valueTo.ValueTo(angleY_Amount1, angleY_Amount2, railInTime, iTween.EaseType.easeInExpo,  funcName_update, funcName_end, responseObj);
+			valueTo.ValueTo(angleY_Rest, angleY_Tilt, railInTime, iTween.EaseType.easeInExpo,  funcName_update, funcName_end, responseObj);
 		}
 	}
 	
@@ -242,7 +242,7 @@ public class PRGameSkillCutScene : MonoBehaviour {
 		{
 			// The left tilt back uses railInTime, while the right side uses railOutTime; both are
 			// 0.6 here.
-			valueTo.ValueTo(angleY_Amount2, angleY_Amount1, railInTime, iTween.EaseType.easeOutExpo,  funcName_update, funcName_end, responseObj);
+			valueTo.ValueTo(angleY_Tilt, angleY_Rest, railInTime, iTween.EaseType.easeOutExpo,  funcName_update, funcName_end, responseObj);
 		}
 	}
 	
@@ -251,7 +251,7 @@ public class PRGameSkillCutScene : MonoBehaviour {
 		dValueTo valueTo = railObj.GetComponent<dValueTo> ();
 		if (valueTo != null)
 		{
-			valueTo.ValueTo(angleY_Amount1, -angleY_Amount2, railOutTime, iTween.EaseType.easeInExpo,  funcName_update, funcName_end, responseObj);
+			valueTo.ValueTo(angleY_Rest, -angleY_Tilt, railOutTime, iTween.EaseType.easeInExpo,  funcName_update, funcName_end, responseObj);
 		}
 	}
 
@@ -260,7 +260,7 @@ public class PRGameSkillCutScene : MonoBehaviour {
 		dValueTo valueTo= railObj.GetComponent<dValueTo> ();
 		if (valueTo != null)
 		{
-			valueTo.ValueTo(-angleY_Amount2, angleY_Amount1, railOutTime, iTween.EaseType.easeOutExpo,  funcName_update, funcName_end, responseObj);
+			valueTo.ValueTo(-angleY_Tilt, angleY_Rest, railOutTime, iTween.EaseType.easeOutExpo,  funcName_update, funcName_end, responseObj);
 		}
 	}
 	
