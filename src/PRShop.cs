@@ -49,10 +49,10 @@ public class PRShop : MSShop, dAdapter
 		JToken section;
 		if (json.TryGetValue("songshop", out section))
 		{
-			if (!this._products.TryGetValue(0, out table))
+			if (!this._products.TryGetValue((int)PR.ProductGroup.SONG, out table))
 			{
 				table = new Hashtable();
-				this._products[0] = table;
+				this._products[(int)PR.ProductGroup.SONG] = table;
 			}
 			foreach (KeyValuePair<string, JToken> entry in section.Value<JObject>())
 			{
@@ -71,10 +71,10 @@ public class PRShop : MSShop, dAdapter
 		}
 		if (json.TryGetValue("gemshop", out section))
 		{
-			if (!this._products.TryGetValue(1, out table))
+			if (!this._products.TryGetValue((int)PR.ProductGroup.CASH, out table))
 			{
 				table = new Hashtable();
-				this._products[1] = table;
+				this._products[(int)PR.ProductGroup.CASH] = table;
 			}
 			foreach (KeyValuePair<string, JToken> entry in section.Value<JObject>())
 			{
@@ -104,10 +104,10 @@ public class PRShop : MSShop, dAdapter
 		}
 		if (json.TryGetValue("coinshop", out section))
 		{
-			if (!this._products.TryGetValue(2, out table))
+			if (!this._products.TryGetValue((int)PR.ProductGroup.GOLD, out table))
 			{
 				table = new Hashtable();
-				this._products[2] = table;
+				this._products[(int)PR.ProductGroup.GOLD] = table;
 			}
 			foreach (KeyValuePair<string, JToken> entry in section.Value<JObject>())
 			{
@@ -126,10 +126,10 @@ public class PRShop : MSShop, dAdapter
 		}
 		if (json.TryGetValue("itemshop", out section))
 		{
-			if (!this._products.TryGetValue(3, out table))
+			if (!this._products.TryGetValue((int)PR.ProductGroup.ITEM, out table))
 			{
 				table = new Hashtable();
-				this._products[3] = table;
+				this._products[(int)PR.ProductGroup.ITEM] = table;
 			}
 			foreach (KeyValuePair<string, JToken> entry in section.Value<JObject>())
 			{
@@ -151,10 +151,10 @@ public class PRShop : MSShop, dAdapter
 		}
 		if (json.TryGetValue("gacha_price", out section))
 		{
-			if (!this._products.TryGetValue(4, out table))
+			if (!this._products.TryGetValue((int)PR.ProductGroup.GACHA, out table))
 			{
 				table = new Hashtable();
-				this._products[4] = table;
+				this._products[(int)PR.ProductGroup.GACHA] = table;
 			}
 			int cardGem = section["card"]["gem"].Value<int>();
 			int cardGem10 = section["card_10"]["gem"].Value<int>();
@@ -187,10 +187,10 @@ public class PRShop : MSShop, dAdapter
 		JArray others = new JArray();
 		// Group 5 is created even when neither addDeck nor staminaFull is sent. The getters then
 		// return null instead of throwing.
-		if (!this._products.TryGetValue(5, out table))
+		if (!this._products.TryGetValue((int)PR.ProductGroup.OTHERS, out table))
 		{
 			table = new Hashtable();
-			this._products[5] = table;
+			this._products[(int)PR.ProductGroup.OTHERS] = table;
 		}
 		if (json.TryGetValue("addDeck", out section))
 		{
@@ -263,19 +263,19 @@ public class PRShop : MSShop, dAdapter
 
 	public PRProduct GetProductAddDeck()
 	{
-		Hashtable table = this._products[5];
+		Hashtable table = this._products[(int)PR.ProductGroup.OTHERS];
 		return table["addDeck"] as PRProduct;
 	}
 
 	public PRProduct GetProductStaminaFull()
 	{
-		Hashtable table = this._products[5];
+		Hashtable table = this._products[(int)PR.ProductGroup.OTHERS];
 		return table["staminaFull"] as PRProduct;
 	}
 
 	public Pair<PRProduct, PRProduct> GetProductGachaCash()
 	{
-		Hashtable table = this._products[4];
+		Hashtable table = this._products[(int)PR.ProductGroup.GACHA];
 		return new Pair<PRProduct, PRProduct>()
 		{
 			First = table["GACHA_CASH_1"] as PRProduct,
@@ -285,7 +285,7 @@ public class PRShop : MSShop, dAdapter
 
 	public Pair<PRProduct, PRProduct> GetProductGachaGold()
 	{
-		Hashtable table = this._products[4];
+		Hashtable table = this._products[(int)PR.ProductGroup.GACHA];
 		return new Pair<PRProduct, PRProduct>()
 		{
 			First = table["GACHA_GOLD_1"] as PRProduct,
@@ -295,7 +295,7 @@ public class PRShop : MSShop, dAdapter
 
 	public Pair<PRProduct, PRProduct> GetProductGachaFP()
 	{
-		Hashtable table = this._products[4];
+		Hashtable table = this._products[(int)PR.ProductGroup.GACHA];
 		return new Pair<PRProduct, PRProduct>()
 		{
 			First = table["GACHA_FRIEND_1"] as PRProduct,
