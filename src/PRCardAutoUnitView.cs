@@ -40,9 +40,7 @@ public class PRCardAutoUnitView : dLayout, IPointerDownHandler
 		// highest to lowest.
 		myCards.Sort(delegate(PRCard target1, PRCard target2){
 
-			Status targetStatus = target2.GetBrandStatus(brand);
-			int score = targetStatus.Value;
-			return score.CompareTo(target1.GetBrandStatus(brand).Value);
+			return target2.GetBrandStatus(brand).Value.CompareTo(target1.GetBrandStatus(brand).Value);
 		});
 
 		// Fills slots 0, 1 and 2 with the top three cards; with fewer cards it fills only as many

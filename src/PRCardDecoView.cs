@@ -228,8 +228,8 @@ public class PRCardDecoTableViewCell : dTableViewCell
 	public bool IsContainStone(PR.Stone stone)
 	{
 		string brand = Enum.GetName(typeof(PR.Brand), _brand);
-		string my = Enum.GetName(typeof(PR.Stone), stone);
-		if (my.Contains(brand))
+		string stype = Enum.GetName(typeof(PR.Stone), stone);
+		if (stype.Contains(brand))
 		{
 			return true;
 		}
@@ -261,7 +261,7 @@ public class PRCardDecoView : dLayout, dPopupDialogDelegate, dTableViewDelegate
 	private	PRCard	_card;
 	private	GameObject		_cardCell;
 	private	GameObject		_cardInfo;
-	private PRCardTableViewCell	_cardCell2;
+	private PRCardTableViewCell	_cardTableViewCell;
 
 	private	PR.Stone		_selectStoneType;
 	private	bool			_isRun;
@@ -389,7 +389,7 @@ public class PRCardDecoView : dLayout, dPopupDialogDelegate, dTableViewDelegate
 						
 						lvRate	= _card.GetLevelByExtremeValue(_allAddExp);
 						_imgExp.fillAmount = lvRate.Second;
-						_cardCell2.setLevel(lvRate.First);
+						_cardTableViewCell.setLevel(lvRate.First);
 
 						// Stat previews update only when the level goes up, not on every stone.
 						if (_levelUp < lvRate.First)
@@ -463,7 +463,7 @@ public class PRCardDecoView : dLayout, dPopupDialogDelegate, dTableViewDelegate
 		// Bar fill is the card's exp progress within its current level, from that level's lower
 		// bound to its upper bound.
 		_imgExp.fillAmount = (float)(_card.Exp - lvRate.First) / (lvRate.Second - lvRate.First);
-		_cardCell2.setLevel(_card.Level);
+		_cardTableViewCell.setLevel(_card.Level);
 
 		List<PR.Status> list = _card.GetMergedStatus();
 		int cnt = 0;
@@ -481,13 +481,12 @@ public class PRCardDecoView : dLayout, dPopupDialogDelegate, dTableViewDelegate
 		_levelUp	= _card.Level;
 		_cellData	= _card.GetStoneExp();
 
-		_cardCell2 = _cardCell.GetComponent<PRCardTableViewCell>();
-		_cardCell2.setCell<PRCard>( _card );
+		_cardTableViewCell = _cardCell.GetComponent<PRCardTableViewCell>();
+		_cardTableViewCell.setCell<PRCard>( _card );
 
 		// set Name
 		_lblName.text = _card.Name;
-		Color cr = PR.getBrandColor(_card.Brand);
-		_lblName.color = cr;
+		_lblName.color = PR.getBrandColor(_card.Brand);
 
 		// set Exp
 		Pair<int, int> lvRate = _card.GetLevelByExtremeValue();
@@ -704,22 +703,21 @@ public class PRCardDecoView : dLayout, dPopupDialogDelegate, dTableViewDelegate
 
 	public Rect GetCellRect()
 	{
-		RectTransform rt = _statCell.GetComponent<RectTransform>();
-		return rt.rect;
+		return _statCell.GetComponent<RectTransform>().rect;
 	}
 
 	public GameObject GetCell(int index)
 	{
 		GameObject cell = (GameObject)Instantiate(_statCell);
-		PRCardDecoTableViewCell cell2 = cell.GetComponent<PRCardDecoTableViewCell>();
-		cell2.setCell(index, _cellData[index], _stone);
+		PRCardDecoTableViewCell decoCell = cell.GetComponent<PRCardDecoTableViewCell>();
+		decoCell.setCell(index, _cellData[index], _stone);
 		// Button index is row*3 + size (0 small, 1 medium, 2 large), which onDown maps to a stone.
-		cell2.Small.GetComponent<dButton>().onDown.AddListener( () => {onDown(index*3);});
-		cell2.Medium.GetComponent<dButton>().onDown.AddListener( () => {onDown(index*3+1);});
-		cell2.Large.GetComponent<dButton>().onDown.AddListener( () => {onDown(index*3+2);});
-		cell2.Small.GetComponent<dButton>().onUp.AddListener( () => {onUp();});
-		cell2.Medium.GetComponent<dButton>().onUp.AddListener( () => {onUp();});
-		cell2.Large.GetComponent<dButton>().onUp.AddListener( () => {onUp();});
+		decoCell.Small.GetComponent<dButton>().onDown.AddListener( () => {onDown(index*3);});
+		decoCell.Medium.GetComponent<dButton>().onDown.AddListener( () => {onDown(index*3+1);});
+		decoCell.Large.GetComponent<dButton>().onDown.AddListener( () => {onDown(index*3+2);});
+		decoCell.Small.GetComponent<dButton>().onUp.AddListener( () => {onUp();});
+		decoCell.Medium.GetComponent<dButton>().onUp.AddListener( () => {onUp();});
+		decoCell.Large.GetComponent<dButton>().onUp.AddListener( () => {onUp();});
 
 		return cell;
 	}

@@ -221,15 +221,13 @@ public class PRCardDialog : dPopupDialog
     {
         // The delegate is cleared before removal, so closing with the X button never reports a
         // result to the caller.
-        dPopupDialog dialog = gameObject.GetComponent<dPopupDialog>();
-        Tuple<dPopupDialog, dPopupDialogDelegate, bool> tuple = dialog.GetDialog();
+        Tuple<dPopupDialog, dPopupDialogDelegate, bool> tuple = gameObject.GetComponent<dPopupDialog>().GetDialog();
         tuple.Second = null;
         PRUI.Instance.removeDialog(tuple, false);
 
         if(PRAccount.Instance.TutorialStep != -1)
         {
-            int tutorial_type = PRAccount.Instance.TutorialStep;
-            switch(tutorial_type)
+            switch(PRAccount.Instance.TutorialStep)
             {
                 // Only tutorial step 11 moves forward when this dialog closes.
                 case 11:

@@ -10,8 +10,7 @@ public class PRCardLayout : dLayout {
 	{
 		if( PRAccount.Instance.TutorialStep != -1 )
 		{
-			var step = PRAccount.Instance.TutorialStep;
-			switch( step )
+			switch( PRAccount.Instance.TutorialStep )
 			{
 			case 4:
 				PRTutorialScene.Instance.StartAnimation("script_deco");
@@ -30,8 +29,7 @@ public class PRCardLayout : dLayout {
 	{
 		if( PRAccount.Instance.TutorialStep != -1 )
 		{
-			var step = PRAccount.Instance.TutorialStep;
-			switch( step )
+			switch( PRAccount.Instance.TutorialStep )
 			{
 			case 9:
 				PRTutorialScene.Instance.NextAnimation();

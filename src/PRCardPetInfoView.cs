@@ -288,13 +288,13 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 		panNameText.color = PR.getBrandColor( _curCard.Brand );
 
 		List< PR.Status > arrStatus = new List<PR.Status>();
-		List< PR.Status > arrStatus2 = null;
+		List< PR.Status > arrCurStatus = null;
 
 		// If a pet is already equipped, its merged stats stand as the "before" values and the
 		// description warns that the old pet will be parted with.
 		if( target.First.EquipPet != null )
 		{
-			arrStatus2 = target.First.GetMergedStatus();
+			arrCurStatus = target.First.GetMergedStatus();
 
 			_imgSubBg2.gameObject.transform.GetComponent< RectTransform >().sizeDelta 
 				= new Vector2( 502, 92f );
@@ -304,12 +304,12 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 		}
 		else
 		{
-			arrStatus2 = target.First.Status;
+			arrCurStatus = target.First.Status;
 		}
 
 		// The current stats are listed first and the stats with the new pet merged in follow,
 		// which puts before and after side by side.
-		foreach( var stat in arrStatus2 )
+		foreach( var stat in arrCurStatus )
 		{
 			arrStatus.Add( stat );
 		}
@@ -512,7 +512,7 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 	/// </summary>
 	public void addCell<T>(T target, int index )
 	{
-		int y = (int)( index / 5 );
+		int y = index / 5;
 		int x = index % 5;
 
 		GameObject tapCell = getGameObject("PRCardTableViewCell");
@@ -526,7 +526,7 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 
 	public void addGachaCell<T>( T target, int index )
 	{
-		int y = (int)( index / 5 );
+		int y = index / 5;
 		int x = index % 5;
 		
 		GameObject tapCell = getGameObject("PRCardTableViewCell");
@@ -566,7 +566,7 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 
 	public void addStoneCell(Pair<PR.Stone, int> value, int index )
 	{
-		int y = (int)( index / 5 );
+		int y = index / 5;
 		int x = index % 5;
 		
 		GameObject tapCell = getGameObject("PRStoneImage_1");
@@ -708,7 +708,7 @@ public class PRCardPetInfoView : dLayout, dTableViewDelegate
 	{
 		// A new instance is made for each cell index the table asks for. Each entry pairs a stone
 		// with its count.
-		GameObject cell = (GameObject)GameObject.Instantiate(_stonCell) as GameObject;
+		GameObject cell = GameObject.Instantiate(_stonCell) as GameObject;
 		
 		cell.GetComponent< PRStoneImage >().setInfo( _arrResultStone[ index ] );
 		

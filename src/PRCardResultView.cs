@@ -241,14 +241,14 @@ public class PRCardResultView : dLayout, IPointerDownHandler
 			break;
 
 		case 4:
-			int value = 5;
+			int nextStep = 5;
 
 			// Without a level increase there is no stat panel to show, so the fade ends by jumping
 			// to step 10 (Next button only) instead of step 5 (slide the stat panel in).
 			if (!_visibleStat) {
-				value = 10;
+				nextStep = 10;
 			}
-			_aniEffect1.FadeTo (0.5f, 0f, iTween.LoopType.none, iTween.EaseType.linear, "runAniCardDeco", gameObject, 0, value);
+			_aniEffect1.FadeTo (0.5f, 0f, iTween.LoopType.none, iTween.EaseType.linear, "runAniCardDeco", gameObject, 0, nextStep);
 			_aniEffect2.FadeTo (0.5f, 0f, iTween.LoopType.none, iTween.EaseType.linear, "runAniCardDeco", null, 0);
 			break;
 

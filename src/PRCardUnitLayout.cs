@@ -163,8 +163,7 @@ public class PRCardUnitLayout : dLayout, dPopupDialogDelegate, dTableViewDelegat
 					PRCardDialog d = dialog as PRCardDialog;
 					PRDeck.Instance.SetUnitName(_unitIndex, d.UnitName, (int status2, JObject json2) => {
 						if(status2 == 1) {
-							PRDeck.Unit u = _unit[_unitIndex];
-							_lblUnitName.text = u.Name;
+							_lblUnitName.text = _unit[_unitIndex].Name;
 						}
 					});
 				} else if(dialog.Type == "PRCardUniLayout_SetMain") {

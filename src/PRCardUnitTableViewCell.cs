@@ -49,9 +49,9 @@ public class PRCardUnitTableViewCell : dTableViewCell {
 			// line.
 			string[] words = text.Split("\n"[0]); 
 			string skillName = string.Empty;
-			foreach(string blah in words) 
+			foreach(string word in words) 
 			{ 
-				skillName += blah + "   "; 
+				skillName += word + "   "; 
 			}
 			_txtSkillName.text = skillName;
 			_txtSkillDesc.text = card.Skill.Descript;

@@ -1163,13 +1163,13 @@ public class PRDeck : MSDeck, dAdapter {
 
       if(status == 1)
       {
-        foreach(KeyValuePair<string, JToken> temp1 in json["data"]["cardtostone"]["newStone"].ToObject<JObject>())
+        foreach(KeyValuePair<string, JToken> brandToken in json["data"]["cardtostone"]["newStone"].ToObject<JObject>())
         {
-          string brand = temp1.Key;
-          foreach(KeyValuePair<string, JToken> temp2 in temp1.Value.ToObject<JObject>())
+          string brand = brandToken.Key;
+          foreach(KeyValuePair<string, JToken> sizeToken in brandToken.Value.ToObject<JObject>())
           {
-            string size = temp2.Key;
-            int count = temp2.Value.ToObject<int>();
+            string size = sizeToken.Key;
+            int count = sizeToken.Value.ToObject<int>();
             PR.Stone s = PR.GetStone(brand, size);
 
             Pair < PR.Stone, int> p = new Pair<PR.Stone, int>();

@@ -88,25 +88,25 @@ public class PRPet : System.ICloneable
 
     public bool IsPetEquipable()
     {
-        bool flag = false;
+        bool equipable = false;
 
         // A pet already equipped to a card is reported as not equipable.
         if (EquippedCard != null)
         {
-            return flag;
+            return equipable;
         }
         else
         {
             foreach (PRCard item in PRDeck.Instance.GetMyCards())
             {
-                flag = IsCardEquipable(item);
-                if (flag)
+                equipable = IsCardEquipable(item);
+                if (equipable)
                 {
                     break;
                 }
             }
         }
-        return flag;
+        return equipable;
     }
 
     /// <summary>
