@@ -54,11 +54,11 @@ public class PRCodeView : dLayout
 		}
 		else if(index == 2)
 		{				
-			string url2 = webViewTable["wiki"].Value<string>();
-			Debug.Log("urlCommunity : " + url2);
+			string urlCommunity = webViewTable["wiki"].Value<string>();
+			Debug.Log("urlCommunity : " + urlCommunity);
 			
 			var popupLayer = PRUI.Instance.AddPopup("PRFullWebPopup");
-			popupLayer.GetComponent<PRFullWebPopup>().InitWebView(url2);
+			popupLayer.GetComponent<PRFullWebPopup>().InitWebView(urlCommunity);
 		}
 	}
 }

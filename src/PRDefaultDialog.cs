@@ -27,9 +27,9 @@ public class PRDefaultDialog : dPopupDialog
 			pos.x = +150f;
 			btnOk.GetComponent<RectTransform>().anchoredPosition3D = pos;
 			
-			Vector3 pos2 = btnCancel.GetComponent<RectTransform>().anchoredPosition3D;
-			pos2.x = -150f;
-			btnCancel.GetComponent<RectTransform>().anchoredPosition3D = pos2;
+			Vector3 cancelPos = btnCancel.GetComponent<RectTransform>().anchoredPosition3D;
+			cancelPos.x = -150f;
+			btnCancel.GetComponent<RectTransform>().anchoredPosition3D = cancelPos;
 		}
 		
 		// Listeners are cleared first so a reused dialog does not fire older handlers.

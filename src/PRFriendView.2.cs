@@ -55,11 +55,11 @@ public class PRFriendView : dLayout, PRSortDelegate, dTableViewDelegate
     /// </summary>
     private void InitFriend(Newtonsoft.Json.Linq.JObject json)
     {
-        var tmpJson = json["data"]["friendlist"].ToObject<Newtonsoft.Json.Linq.JObject>();
+        var friendListJson = json["data"]["friendlist"].ToObject<Newtonsoft.Json.Linq.JObject>();
 
         //承認が必要なフレンド登録申請
         Newtonsoft.Json.Linq.JToken container;
-        if (tmpJson.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("request", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
+        if (friendListJson.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("request", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
         {
             foreach (var obj in container.Value<Newtonsoft.Json.Linq.JObject>())
             {
@@ -76,7 +76,7 @@ public class PRFriendView : dLayout, PRSortDelegate, dTableViewDelegate
         }
 
         //フレンド
-        if (tmpJson.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("list", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
+        if (friendListJson.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("list", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
         {
             foreach (var obj in container.Value<Newtonsoft.Json.Linq.JObject>())
             {
@@ -91,7 +91,7 @@ public class PRFriendView : dLayout, PRSortDelegate, dTableViewDelegate
         }
 
         //招待中
-        if (tmpJson.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("invite", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
+        if (friendListJson.Value<Newtonsoft.Json.Linq.JObject>().TryGetValue("invite", out container) && container.Type == Newtonsoft.Json.Linq.JTokenType.Object)
         {
             foreach (var obj in container.Value<Newtonsoft.Json.Linq.JObject>())
             {
@@ -278,14 +278,12 @@ public class PRFriendView : dLayout, PRSortDelegate, dTableViewDelegate
                 arrFriendRequest.Remove(friend);
 
                 GameObject objDialog = PRUI.Instance.AddDialog("PRDefaultDialog", null);
-                PRDefaultDialog dlg = objDialog.GetComponent<PRDefaultDialog>();
-                dlg.initDialog(string.Empty, false, "友達が追加されました。");
+                objDialog.GetComponent<PRDefaultDialog>().initDialog(string.Empty, false, "友達が追加されました。");
             }
             else
             {
                 GameObject objDialog = PRUI.Instance.AddDialog("PRDefaultDialog", null);
-                PRDefaultDialog dlg = objDialog.GetComponent<PRDefaultDialog>();
-                dlg.initDialog(string.Empty, false, "失敗しました。");
+                objDialog.GetComponent<PRDefaultDialog>().initDialog(string.Empty, false, "失敗しました。");
             }
 
             // Runs on success and failure alike, so the table is redrawn either way.
@@ -467,9 +465,7 @@ public class PRFriendView : dLayout, PRSortDelegate, dTableViewDelegate
         GameObject obj = Instantiate(_cell) as GameObject;
         var cell = obj.GetComponent<PRFriendCell>();
 
-        var friend = arrFriendTotal[index];
-
-        cell.SetCell(this, friend, index);
+        cell.SetCell(this, arrFriendTotal[index], index);
 
         return obj;
     }

@@ -122,16 +122,14 @@ public class PRFriendCell : dTableViewCell, dPopupDialogDelegate
 	{
 		// This cell is the dialog delegate, so the confirm returns to dialogOkTouch.
 		var popupLayer = PRUI.Instance.AddDialog("PRFriendDeleteDialog", this);
-		PRFriendDeleteDialog dialog = popupLayer.GetComponent<PRFriendDeleteDialog>();
-		dialog.InitView(_friend);
+		popupLayer.GetComponent<PRFriendDeleteDialog>().InitView(_friend);
 	}
 	
 	public void btnCancelTouch()
 	{
 		// The "FriendCancel" dialog type is matched in dialogOkTouch.
 		var popupLayer = PRUI.Instance.AddDialog("PRDefaultDialog", this);
-		PRDefaultDialog dialog = popupLayer.GetComponent<PRDefaultDialog>();
-		dialog.initDialog("FriendCancel", true, "友達要請をキャンセルしますか？");
+		popupLayer.GetComponent<PRDefaultDialog>().initDialog("FriendCancel", true, "友達要請をキャンセルしますか？");
 	}
 	
 	public void dialogOkTouch (dPopupDialog dialog)

@@ -55,8 +55,7 @@ public class PRGameSaveBackLayout : dLayout
             // Walks from the end so RemoveAt does not shift entries still to be visited.
             for (int i = _arrViewStack.Count - 1; i >= 0; i--)
             {
-                GameObject obj = _arrViewStack[i];
-                Destroy(obj);
+                Destroy(_arrViewStack[i]);
                 _arrViewStack.RemoveAt(i);
             }
         }

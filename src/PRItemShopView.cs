@@ -132,8 +132,7 @@ public class PRItemShopView : dLayout, dTableViewDelegate {
 		GameObject cell = Instantiate(_cell) as GameObject;
 		PRItemShopCell cellRoot = cell.GetComponent<PRItemShopCell>();
 
-		PRProduct item = _arrItem[index];
-		cellRoot.SetCell(item);
+		cellRoot.SetCell(_arrItem[index]);
 
 		return cell;
 	}

@@ -36,8 +36,7 @@ public class PRItemsCell : dTableViewCell{
 		// The parent chain has to reach the PRItemPopup three levels up, so that popup becomes the
 		// dialog delegate and handles OK.
 		GameObject dialog = PRUI.Instance.AddDialog("PRItemDialog", transform.parent.parent.parent.GetComponent<PRItemPopup> ());
-		PRItemDialog comp = dialog.GetComponent<PRItemDialog> ();
-		comp.initView (_item, PRItemDialog.ViewType.USE);
+		dialog.GetComponent<PRItemDialog> ().initView (_item, PRItemDialog.ViewType.USE);
 	}
 }
 

@@ -346,21 +346,21 @@ public class PRLogInLayout : dLayout, dPopupDialogDelegate {
 		tableAni.Add("EaseType", iTween.EaseType.linear);
 		iTween.FadeTo(imgBlack.gameObject, tableAni);
 
-		Hashtable tableAni2 = new Hashtable();
-		tableAni2.Add("alpha", 1f);
-		tableAni2.Add("time", 0.2f);
-		tableAni2.Add("delay", 0f);
-		tableAni2.Add("EaseType", iTween.EaseType.linear);
-		iTween.FadeTo(imgWhite.gameObject, tableAni2);
+		Hashtable tableWhiteFadeIn = new Hashtable();
+		tableWhiteFadeIn.Add("alpha", 1f);
+		tableWhiteFadeIn.Add("time", 0.2f);
+		tableWhiteFadeIn.Add("delay", 0f);
+		tableWhiteFadeIn.Add("EaseType", iTween.EaseType.linear);
+		iTween.FadeTo(imgWhite.gameObject, tableWhiteFadeIn);
 
-		Hashtable tableAni3 = new Hashtable();
-		tableAni3.Add("alpha", 0f);
-		tableAni3.Add("time", 0.5f);
-		tableAni3.Add("delay", 0.2f);
-		tableAni3.Add("EaseType", iTween.EaseType.linear);
-		tableAni3.Add("oncomplete", "runAniStep2");
-		tableAni3.Add("oncompletetarget", gameObject);
-		iTween.FadeTo(imgWhite.gameObject, tableAni3);
+		Hashtable tableWhiteFadeOut = new Hashtable();
+		tableWhiteFadeOut.Add("alpha", 0f);
+		tableWhiteFadeOut.Add("time", 0.5f);
+		tableWhiteFadeOut.Add("delay", 0.2f);
+		tableWhiteFadeOut.Add("EaseType", iTween.EaseType.linear);
+		tableWhiteFadeOut.Add("oncomplete", "runAniStep2");
+		tableWhiteFadeOut.Add("oncompletetarget", gameObject);
+		iTween.FadeTo(imgWhite.gameObject, tableWhiteFadeOut);
 	}
 
 	/// <summary>

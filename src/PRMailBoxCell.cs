@@ -72,12 +72,10 @@ public class PRMailBoxCell : dTableViewCell
             if(status == 1 || status == 26) {
                 if(arg.Count > 0) {
                     GameObject popupObj = PRUI.Instance.AddDialog("PRMailBoxRewardDialog");
-                    PRMailBoxRewardDialog component = popupObj.GetComponent<PRMailBoxRewardDialog>();
-                    component.initReward(arg);
+                    popupObj.GetComponent<PRMailBoxRewardDialog>().initReward(arg);
 
                     // The open popup is found by type, whatever the cell's depth inside the table view.
-                    PRMailBoxPopup prMailBox = FindObjectOfType<PRMailBoxPopup>();
-                    prMailBox.InitGift();
+                    FindObjectOfType<PRMailBoxPopup>().InitGift();
                 }
             }
         });

@@ -68,8 +68,7 @@ public class PRMailBoxPopup : dLayout, dTableViewDelegate
         GameObject cell = Instantiate(_cell) as GameObject;
         PRMailBoxCell component = cell.GetComponent<PRMailBoxCell>();
 
-        PRGift.Object obj = _arrGift[index];
-        component.SetCell(obj, index);
+        component.SetCell(_arrGift[index], index);
 
         return cell;
     }

@@ -40,8 +40,7 @@ public class PRMailBoxRewardDialog : dPopupDialog, dTableViewDelegate
         GameObject cell = Instantiate(_cell) as GameObject;
         PRMailBoxRewardCell component = cell.GetComponent<PRMailBoxRewardCell>();
 
-        PRGift.Object obj = _arrReward[index];
-        component.SetCell(obj);
+        component.SetCell(_arrReward[index]);
 
         return cell;
     }

@@ -122,8 +122,7 @@ public class PRMainBackLayout : dLayout, dPopupDialogDelegate
 
         // Opens the result screen instead of the main screen when PRApplication.IsResultView is
         // set.
-        bool isResult = PRApplication.IsResultView;
-        if (isResult)
+        if (PRApplication.IsResultView)
             PRUI.Instance.AddView(PRUI.UI_TYPE.RESULT);
         else
             PRUI.Instance.AddView(PRUI.UI_TYPE.MAIN);
@@ -525,16 +524,16 @@ public class PRMainBackLayout : dLayout, dPopupDialogDelegate
 
         if (_sortDelegate != null)
         {
-            Image temp = null;
+            Image pressedBtn = null;
             if (index == 0)
             {
-                temp = _btnType;
+                pressedBtn = _btnType;
             }
             else
             {
-                temp = _btnOrder;
+                pressedBtn = _btnOrder;
             }
-            _sortDelegate.setSortType(temp, index);
+            _sortDelegate.setSortType(pressedBtn, index);
         }
     }
 

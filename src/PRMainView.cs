@@ -67,8 +67,7 @@ public class PRMainView : dLayout, dTableViewDelegate
 		if(preMailCount != mailCount)
 		{
 			preMailCount = mailCount;
-			Text text = viewBadgeMail.transform.FindChild("txtBadge").GetComponent<Text>();
-			text.text = mailCount.ToString();
+			viewBadgeMail.transform.FindChild("txtBadge").GetComponent<Text>().text = mailCount.ToString();
 			// A zero count hides the badge instead of showing "0".
 			if(mailCount == 0) viewBadgeMail.SetActive(false);
 			else viewBadgeMail.SetActive(true);
@@ -78,8 +77,7 @@ public class PRMainView : dLayout, dTableViewDelegate
 		if(preMessageCount != msgCount)
 		{
 			preMessageCount = msgCount;
-			Text text = viewBadgeMessage.transform.FindChild("txtBadge").GetComponent<Text>();
-			text.text = msgCount.ToString();
+			viewBadgeMessage.transform.FindChild("txtBadge").GetComponent<Text>().text = msgCount.ToString();
 			if(msgCount == 0) viewBadgeMessage.SetActive(false);
 			else viewBadgeMessage.SetActive(true);
 		}
@@ -192,8 +190,7 @@ public class PRMainView : dLayout, dTableViewDelegate
         // index.
         var newCell = Instantiate(_cell) as GameObject;
 		
-		PRMainBannerCell disCell = newCell.GetComponent<PRMainBannerCell>();
-		disCell.SetCell(arrBanner[index], index);
+		newCell.GetComponent<PRMainBannerCell>().SetCell(arrBanner[index], index);
         return newCell;
     }
 

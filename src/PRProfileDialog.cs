@@ -88,8 +88,7 @@ public class PRProfileDialog : dPopupDialog
 		}
 
 		// 카드
-		GameObject cardImage = card.GetImage(false);
-		cardImage.transform.SetParent(viewCard.transform, false);
+		card.GetImage(false).transform.SetParent(viewCard.transform, false);
 		txtSkill.text = card.Skill.Name + "\n\n" + card.Skill.Descript;
 		// The sprite name is lowercased after formatting, so the brand text can be any case.
 		imgRank.GetComponent<Image>().sprite = dUtils.GetSpriteFindInTexture("Common/Common", string.Format("common_img_userrank_{0}_bg", PR.GetBrand(card.Brand)).ToLower() );

@@ -88,8 +88,7 @@ public class PRRecruitView : dLayout, dTableViewDelegate
 	
 	public Rect GetCellRect()
 	{
-		RectTransform rect = _cell.GetComponent<RectTransform>();
-		return rect.rect;
+		return _cell.GetComponent<RectTransform>().rect;
 	}
 	
 	public GameObject GetCell( int index )

@@ -32,7 +32,7 @@ public class PRResultFriendView : dLayout {
 	/// Assumes the grandparent transform holds the PRResultLayout that added this view.
 	/// </summary>
 	void Start () {
-		_parent = (PRResultLayout)transform.parent.parent.GetComponent<PRResultLayout>();
+		_parent = transform.parent.parent.GetComponent<PRResultLayout>();
 		
 		_friend = PRCatalog.Instance.GameData.Friend;
 		PRCard card = _friend.Main_card;
@@ -52,15 +52,15 @@ public class PRResultFriendView : dLayout {
 		
 		// The friend's main card must have at least three Status entries, one per status slot.
 		PR.Status status = _friend.Main_card.Status[0];
-		GameObject statusView = (GameObject)PR.GetStatusImage( status.Brand, status.Value );
+		GameObject statusView = PR.GetStatusImage( status.Brand, status.Value );
 		statusView.transform.SetParent(viewStatus1.transform, false);
 		
 		status = _friend.Main_card.Status[1];
-		statusView = (GameObject)PR.GetStatusImage( status.Brand, status.Value );
+		statusView = PR.GetStatusImage( status.Brand, status.Value );
 		statusView.transform.SetParent(viewStatus2.transform, false);
 		
 		status = _friend.Main_card.Status[2];
-		statusView = (GameObject)PR.GetStatusImage( status.Brand, status.Value );
+		statusView = PR.GetStatusImage( status.Brand, status.Value );
 		statusView.transform.SetParent(viewStatus3.transform, false);
 		
 		

@@ -113,8 +113,7 @@ public class PRResultLayout : dLayout {
 	public GameObject AddView(string viewName)
 	{
 		GameObject go = PRApplication.Instance.GetLayout(viewName);
-		GameObject retObject = this.AddLayout(_viewContent, go);
-		return retObject;
+		return this.AddLayout(_viewContent, go);
 	}
 	
 	void UpdateLeaderboard(PRResult result)

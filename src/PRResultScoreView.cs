@@ -402,8 +402,7 @@ public class PRResultScoreView : dLayout, dPopupDialogDelegate, dTableViewDelega
 
 	public Rect GetCellRect()
 	{
-		RectTransform rt = _cell.GetComponent<RectTransform>();
-		return rt.rect;
+		return _cell.GetComponent<RectTransform>().rect;
 	}
 	
 	public GameObject GetCell(int index)
@@ -535,11 +534,11 @@ public class PRResultScoreView : dLayout, dPopupDialogDelegate, dTableViewDelega
 	private void runAniStep2_karats()
 	{
 		/////////////////AUDIO
-		int testNumber =  _numKarats.NumberString.Length;
+		int digitCount =  _numKarats.NumberString.Length;
 		// Repeating score tick while the score counts up, stopped after about one tick per digit.
 		dTimer t1 = new dTimer(0.15f, true, delegate(int repeatCount, dTimer runTimer) 
 		                       {
-			if( repeatCount > testNumber ) 
+			if( repeatCount > digitCount ) 
 			{
 				runTimer.Stop(); 
 			}
@@ -604,7 +603,7 @@ public class PRResultScoreView : dLayout, dPopupDialogDelegate, dTableViewDelega
 
 	private void runAniStep3_moveBottom_1()
 	{
-		dTimer t1 = new dTimer(0.5f, false, delegate(int repeatCount2, dTimer runTimer1) {
+		dTimer t1 = new dTimer(0.5f, false, delegate(int repeatCount, dTimer runTimer) {
 			runAniStep3_moveBottom_2();	
 		});
 		StartCoroutine( t1.Start() );

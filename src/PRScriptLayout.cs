@@ -129,8 +129,7 @@ public class PRScriptLayout : MonoBehaviour
         // ignored.
         if (scriptIdx < Script["script"].Value<JArray>().Count)
         {
-            JToken script = Script["script"];
-            JObject data = script[scriptIdx++].Value<JObject>();
+            JObject data = Script["script"][scriptIdx++].Value<JObject>();
 
             JToken token;
 
@@ -322,7 +321,7 @@ public class PRScriptLayout : MonoBehaviour
                     // The "pos" key picks a named slot from info.<player>.pos, e.g. "right" for
                     // rinne gives (155, 423); a line naming a player with no info entry fails
                     // here.
-                    var pos = Script["info"][player]["pos"][(string)token.Value<string>()];
+                    var pos = Script["info"][player]["pos"][token.Value<string>()];
                     float x = pos[0].Value<float>();
                     float y = pos[1].Value<float>();
 
@@ -335,7 +334,7 @@ public class PRScriptLayout : MonoBehaviour
                     Transform trans = obj.transform.FindChild("face");
                     if (trans != null)
                     {
-                        var _resource = prefix_resource + Script["info"][player][(string)token.Value<string>()].Value<string>();
+                        var _resource = prefix_resource + Script["info"][player][token.Value<string>()].Value<string>();
                         var face = trans.GetComponent<Image>();
 
                         // The resource prefix ends in '|', so "Tutorial/tutorial|" + "01_normal"
@@ -417,8 +416,7 @@ public class PRScriptLayout : MonoBehaviour
             // active so the fade below and its callback still run.
             for (int i = 0; i < transform.childCount; i++)
             {
-                var child = transform.GetChild(i);
-                child.gameObject.SetActive(false);
+                transform.GetChild(i).gameObject.SetActive(false);
             }
             transform.gameObject.SetActive(true);
 

@@ -205,8 +205,7 @@ public class PRShowCell : dTableViewCell
         PRUISound.Instance.playEffect(PRUISound.Effect.Btn_sub);
 
         PRUI.Instance.AddViewWithAni(PRUI.UI_TYPE.SHOW_RANK, delegate(GameObject addView){
-            PRShowRankView script = addView.GetComponent<PRShowRankView>();
-            script.InitView(_song);
+            addView.GetComponent<PRShowRankView>().InitView(_song);
         });
     }
 
@@ -215,8 +214,7 @@ public class PRShowCell : dTableViewCell
         PRUISound.Instance.playEffect(PRUISound.Effect.Btn_sub);
 
         GameObject addView = PRUI.Instance.AddPopup("PRShowMissionPopup");
-        PRShowMissionPopup script = addView.GetComponent<PRShowMissionPopup>();
-        script.InitSong(_song);
+        addView.GetComponent<PRShowMissionPopup>().InitSong(_song);
     }
 
     public void btnPlayTouch()

@@ -50,8 +50,7 @@ public class PRShowFriendView : dLayout, dTableViewDelegate
 
         PRShowFriendCell cellScript = cell.GetComponent<PRShowFriendCell>();
 
-        PRFriend data = _arrFriend[index];
-        cellScript.SetCell(data, index);
+        cellScript.SetCell(_arrFriend[index], index);
 
         // 첫번째 Friend면 튜토리얼 애니메이션 실행...
         if (index == 0 && PRAccount.Instance.TutorialStep != -1)

@@ -91,8 +91,7 @@ public class PRShowView : dLayout, dTableViewDelegate
 		GameObject cell = GameObject.Instantiate (_cell) as GameObject;
 		PRShowCell showCell = cell.GetComponent<PRShowCell> ();
 
-		PRTrack track = _arrSong [index];
-		showCell.SetCell (track);
+		showCell.SetCell (_arrSong [index]);
 
 		if (index == 0 && PRAccount.Instance.TutorialStep != -1) {
 			PRTutorialScene.Instance.NextAnimation ();
@@ -165,8 +164,7 @@ public class PRShowView : dLayout, dTableViewDelegate
 		PRUISound.Instance.playEffect(PRUISound.Effect.Btn_sub);
 
 		GameObject obj = PRUI.Instance.AddPopup ("PRShowCatalogPopup");
-		PRShowCatalogPopup popup = obj.GetComponent<PRShowCatalogPopup> ();
-		popup.Parent = this;
+		obj.GetComponent<PRShowCatalogPopup> ().Parent = this;
 	}
 
 	public void btnBackTouch()

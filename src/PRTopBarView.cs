@@ -48,8 +48,8 @@ public class PRTopBarView : dLayout
 		}
 
         // Second and First are the experience values at the top and bottom of the current level.
-        int exp2 = PRAccount.Instance.GetLevelByExtremeValue().Second;
-        int exp1 = PRAccount.Instance.GetLevelByExtremeValue().First;
+        int levelMaxExp = PRAccount.Instance.GetLevelByExtremeValue().Second;
+        int levelMinExp = PRAccount.Instance.GetLevelByExtremeValue().First;
         
         if ( exp != PRAccount.Instance.Exp )
         {
@@ -57,8 +57,8 @@ public class PRTopBarView : dLayout
             
             // The gauge shows progress within the level; for example, exp 150 between 100 and 300
             // fills 50 / 200 = 0.25.
-            float currentExp = exp - exp1;
-            float maxExp = exp2 - exp1;
+            float currentExp = exp - levelMinExp;
+            float maxExp = levelMaxExp - levelMinExp;
                 imgGage.GetComponent<Image>().fillAmount = currentExp / maxExp;
         }
 		

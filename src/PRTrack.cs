@@ -213,41 +213,41 @@ public class PRTrack : MSTrack
 				{
 					string stage = i.Key;
 
-					int num = 0;
+					int stageIndex = 0;
 
 					// Stage keys other than "S1" to "S3" map to the first stage list.
 					if (stage == "S1")
 					{
-						num = 0;
+						stageIndex = 0;
 					}
 					else if (stage == "S2")
 					{
-						num = 1;
+						stageIndex = 1;
 					}
 					else if (stage == "S3")
 					{
-						num = 2;
+						stageIndex = 2;
 					}
 
-					List<Mission> list = _missions [num];
+					List<Mission> list = _missions [stageIndex];
 
-					JObject jobj2 = i.Value.Value<JObject> ();
+					JObject stageProgress = i.Value.Value<JObject> ();
 
-					foreach (KeyValuePair<string, JToken> j in jobj2)
+					foreach (KeyValuePair<string, JToken> j in stageProgress)
 					{
 						foreach (Mission md in list)
 						{
-							JObject jobj3 = j.Value.Value<JObject> ();
+							JObject missionProgress = j.Value.Value<JObject> ();
 
 							// Only the mission whose UID matches the progress key takes the reward
 							// flag and stack value. Other missions in the stage keep their state.
 							if (j.Key == md.UID)
 							{
-								md.Clear = jobj3 ["reward"].Value<bool> ();
+								md.Clear = missionProgress ["reward"].Value<bool> ();
 
-								if (jobj3 ["isStack"].Value<bool> ())
+								if (missionProgress ["isStack"].Value<bool> ())
 								{
-									md.Value = jobj3 ["stack"].Value<int> ();
+									md.Value = missionProgress ["stack"].Value<int> ();
 								}
 							}
 						}

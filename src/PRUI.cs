@@ -814,8 +814,7 @@ public class PRUI : dAdapter {
         // are included only if their prefab has that component.
         PRPopupComponent[] arrPopup = Popup.GetComponentsInChildren<PRPopupComponent>();
 
-        List<PRPopupComponent> listPopup = new List<PRPopupComponent>(arrPopup);
-        return listPopup;
+        return new List<PRPopupComponent>(arrPopup);
     }
 
     public GameObject GetPopup(string name)

@@ -22,7 +22,7 @@ public class PRWebView : dLayout
 		// title area.
 		Vector4 rect = dUtils.GetSizeScreenToCanvas(30, 295, 30, 185);
  
-		dWebView webView = gameObject.AddComponent<dWebView>() as dWebView;
+		dWebView webView = gameObject.AddComponent<dWebView>();
 		webView.InitWebView(url, rect);
 		webView.LoadUrl();
 	}

@@ -27,9 +27,7 @@ public class dHttpConnect : MonoBehaviour
 	{
 		for( int i = 0 ; i < transform.childCount ; i++ )
 		{
-			GameObject obj = transform.GetChild(i).gameObject;
-			
-			obj.SetActive(isVisible);
+			transform.GetChild(i).gameObject.SetActive(isVisible);
 		}
 	}
 	

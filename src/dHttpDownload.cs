@@ -46,9 +46,7 @@ public class dHttpDownload : MonoBehaviour
 	{
 		for( int i = 0 ; i < transform.childCount ; i++ )
 		{
-			GameObject obj = transform.GetChild(i).gameObject;
-			
-			obj.SetActive(isVisible);
+			transform.GetChild(i).gameObject.SetActive(isVisible);
 		}
 	}
 	

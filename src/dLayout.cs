@@ -15,8 +15,7 @@ public abstract class dLayout : MonoBehaviour {
         string name = "Prefab/" + objectName;
         // Loads from Resources under "Prefab/"; a wrong name leaves Load returning null, so
         // Instantiate fails here.
-        GameObject obj = Instantiate(Resources.Load(name)) as GameObject;
-        return obj;
+        return Instantiate(Resources.Load(name)) as GameObject;
     }
 
     /// <summary>

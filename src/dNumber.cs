@@ -381,7 +381,7 @@ public class dNumber : MonoBehaviour
     /// </summary>
     private ulong power(int y)
     {
-        return (ulong)((y == 0) ? 1 : 10 * power(y - 1));
+        return (y == 0) ? 1 : 10 * power(y - 1);
     }
 
 }

@@ -105,8 +105,7 @@ public class dSprite : MonoBehaviour {
         {
             Rect rect = new Rect(0, 0, tex.width, tex.height);
 
-            Sprite tSprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
-            _image.sprite = tSprite;
+            _image.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
 
             //調整比例
             if (size.x > -1 && size.y > -1)

@@ -86,9 +86,7 @@ public class dTimer
 	
 	public static IEnumerator	Start( float duration, bool repeat, CallBackFunc callback )
 	{
-		dTimer taimer = new dTimer( duration, repeat, callback );
-		
-		return taimer.Start();
+		return new dTimer( duration, repeat, callback ).Start();
 	}
 
 	public bool Repeat

@@ -22,9 +22,7 @@ public class dUtils : MonoBehaviour {
 		
 		long ticks = timestamp * 10000000;
 		
-		DateTime d = new DateTime( orgin.Ticks + ticks );
-
-		return d;
+		return new DateTime( orgin.Ticks + ticks );
 	}
 	
 	/// <summary>
@@ -64,9 +62,7 @@ public class dUtils : MonoBehaviour {
 	public static string Base64Encode( string strToEncrypt )
 	{
 		byte[] data = System.Text.Encoding.UTF8.GetBytes( strToEncrypt );
-		string strResult = Convert.ToBase64String( data );
-		
-		return strResult;
+		return Convert.ToBase64String( data );
 	}
 	
 	/// <summary>
@@ -152,17 +148,16 @@ public class dUtils : MonoBehaviour {
 		{
 			// Place value of the current digit, so the division yields one leading digit at a
 			// time.
-			var tempint = power( i - tempIndex );
+			var placeValue = power( i - tempIndex );
 			
-			var strTemp = ( tempNumberInt / tempint ).ToString();
-			strResult += strTemp;
+			strResult += ( tempNumberInt / placeValue ).ToString();
 			
 			if ( tempIndex < i && (i-tempIndex) % 3 == 0 )
 			{
 				strResult += ",";
 			}
 			
-			tempNumberInt %= tempint;
+			tempNumberInt %= placeValue;
 		}
 		
 		return strResult;
