@@ -929,8 +929,8 @@ public class PRTutorialScene : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Sends the nickname with step 2. The callback runs whatever the status is, so the tutorial
-	/// goes on even if the server refuses the name.
+	/// Sends the nickname with step 2. MSHttpPost runs the callback only on an accepted reply
+	/// (status 1 or 25); a refused name gets its error dialog and the form stays open.
 	/// </summary>
 	public void EnterNickname(GameObject input){
 
