@@ -79,46 +79,8 @@ public class MSNoteComponent : MonoBehaviour
         }
 
 		// The prefab references are static and shared by all groups; OnDestroy clears them, so
-		// every Awake fills in any that are null.
-		if(ShortNote == null)
-		{
-			ShortNote = MSGameScript.Instance.NotePrefabs[0];
-		}
-
-		if(LongNote == null)
-		{
-			LongNote = MSGameScript.Instance.NotePrefabs[1];
-		}
-
-		if(LeftBottomNote == null)
-		{
-			LeftBottomNote = MSGameScript.Instance.NotePrefabs[2];
-		}
-		
-		if(RightBottomNote == null)
-		{
-			RightBottomNote = MSGameScript.Instance.NotePrefabs[3];
-		}
-		
-		if(TopLeftNote == null)
-		{
-			TopLeftNote = MSGameScript.Instance.NotePrefabs[4];
-		}
-		
-		if(TopRightNote == null)
-		{
-			TopRightNote = MSGameScript.Instance.NotePrefabs[5];
-		}
-
-		if(MidNote == null)
-		{
-			MidNote = MSGameScript.Instance.NotePrefabs[6];
-		}
-
-		if(EndNote == null)
-		{
-			EndNote = MSGameScript.Instance.NotePrefabs[7];
-		}
+		// every Awake, and every Start, fills in any that are null.
+		fillNotePrefabs();
 		
 		// This starting position holds only until the first FixedUpdate, which sets the group's
 		// place from the song time.
