@@ -419,7 +419,7 @@ public class PRTrack : MSTrack
 
 					if (jobj ["sub"].Value<bool> ())
 					{
-						descript = descript.Replace ("[S]", PR.ToString (typeof (PRCard), PRDeck.Instance.GetConstCard (md.First.ToString ())));
+						descript = descript.Replace ("[S]", PR.ToString (typeof (PRCard), PRDeck.Instance.GetConstCard (md.Second)));
 					}
 				}
 				else if (mode == "GETNOTE")

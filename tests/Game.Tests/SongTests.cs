@@ -145,6 +145,16 @@ public class SongTests
 		GameFixture.Tap(host, popup, "btnOkTouch");
 		host.Execute("wait 1");
 		Assert.Null(Object.FindObjectOfType<PRShowMissionPopup>());
+
+		// A skill mission whose template names its card: [S] is the card of mission_sub.
+		JObject skill = PRCatalog.Instance.GetMissionData("M12");
+		skill["desc"] = "[S]のスキルを[M]回発動";
+		skill["sub"] = true;
+		PRTrack.Mission mission = PRCatalog.Instance.GetTrack("PTR001").GetMission()[0];
+		mission.Key = "M12";
+		mission.First = "3";
+		mission.Second = "1_1_1";
+		Assert.Equal(PRDeck.Instance.GetConstCard("1_1_1").Name + "のスキルを3回発動", PRCatalog.Instance.GetTrack("PTR001").GetMission()[0].Descript);
 	}
 
 	[Fact]
