@@ -29,7 +29,7 @@ public class dWebView : MonoBehaviour
 		if ( Application.platform == RuntimePlatform.Android 
 			&& Input.GetKey(KeyCode.Escape))
 		{
-			Destroy( _webViewObject );
+			RemoveWebView();
 			return;
 		}
 	}
@@ -41,10 +41,13 @@ public class dWebView : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Removes the whole host GameObject created in InitWebView.
+	/// Removes the whole host GameObject created in InitWebView, once: the back key may have
+	/// removed it already.
 	/// </summary>
 	public void RemoveWebView()
 	{
-		Destroy( _webViewObject.gameObject );
+		if( _webViewObject != null ){
+			Destroy( _webViewObject.gameObject );
+		}
 	}
 }

@@ -142,6 +142,9 @@ public class NoticeTests
 		PlayerHost host = Menu(4);
 		string web = _game.Server.Url + "web/";
 		Assert.Equal(web + "notice?accountuid=u100001&mscode=MSCODE", Object.FindObjectOfType<WebViewObject>().url);
+		EngineHost.QueueKey(KeyCode.Escape);   // the Android back key closes the page with its host object
+		host.Execute("wait 0.1");
+		Assert.Null(GameObject.Find("WebViewObject"));
 
 		GameFixture.Tap(host, Object.FindObjectOfType<PRMainBackLayout>(), "btnBackTouch");
 		host.Execute("wait 1");
