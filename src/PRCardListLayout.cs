@@ -537,7 +537,8 @@ public class PRCardListLayout : dLayout, PRSortDelegate, dPopupDialogDelegate, d
 				dLog.Warning( " Select pet is null");
 			}
 
-			// Cells of cards the pet can be equipped on are the ones shown disabled.
+			// setEnable(true) dims a cell and stops its touch, so only the cards the pet can be
+			// equipped on stay touchable.
 			if( curPet.IsCardEquipable(card) ){
 				cell.GetComponent<PRCardTableViewCell>().setEnable(false);
 			} else {
@@ -774,9 +775,9 @@ public class PRCardListLayout : dLayout, PRSortDelegate, dPopupDialogDelegate, d
 							petGifts.Add(gift as PRPet);
 						}
 					}
-					// Cards and pets are sent as two requests, one possibly with an empty list.
-					// Each callback reloads its own kind, so the list shown at the end is the kind
-					// whose reply comes last.
+					// Cards and pets go as two requests, but the picks are all of the listed kind
+					// (init clears them when the kind flips) and an empty list sends nothing, so
+					// only the listed kind's request goes out and reloads the list.
 					PRDeck.Instance.SellCards( cardGifts, delegate(int status, JObject json, PRGift.Object gift) {
 						if ( status == 1 ) {
 							GameObject alertDialog = PRUI.Instance.AddDialog ("PRDefaultDialog", null, true);
